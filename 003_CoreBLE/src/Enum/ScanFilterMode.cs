@@ -1,0 +1,11 @@
+using System;
+
+namespace Core.BLE.Enum
+{
+    public enum ScanFilterMode
+    {
+        None,//find all devices
+        ByName,//find devices with filtered name
+        ByServiceId//find devices with filtered ByServiceId 
+    }
+}

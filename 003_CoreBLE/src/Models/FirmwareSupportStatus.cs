@@ -1,0 +1,9 @@
+namespace Core.BLE.Models
+{
+    public enum FirmwareSupportStatus
+    {
+		Supported = 0,
+		OldUnsupported = 1,
+		NewUnsupported = 2
+	}
+}

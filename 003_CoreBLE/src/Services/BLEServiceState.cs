@@ -1,0 +1,11 @@
+using Core.BLE.EventArgs;
+
+namespace Core.BLE.Services
+{
+    public enum BLEServiceState
+    {
+        Unknown = 0,
+        StartScanning = 3,
+        StopScanning = 4
+    }
+}

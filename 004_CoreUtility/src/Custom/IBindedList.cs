@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Core.Utility.Custom
+{
+    public interface IBindedList<T>
+    {
+        List<T> AllItems { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.ObjectModel;
+
+namespace Core.Utility.Custom
+{
+    public interface IBindedObservableList<T>
+    {
+        ObservableCollection<T> AllItems { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Core.Utility.Custom
+{
+    public interface IGridCellWithLeftRightImagesAndTwoTitlesItemHost
+    {
+        void OnRightImageTapped(object tappedObject);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Core.Utility.Custom
+{
+    public interface IGridCellWithRightImage
+    {
+        string Field1 { get; }
+
+        string Field2 { get; }
+    }
+}

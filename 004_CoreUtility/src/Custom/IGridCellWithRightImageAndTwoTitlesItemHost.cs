@@ -1,0 +1,7 @@
+namespace Core.Utility.Custom
+{
+    public interface IGridCellWithRightImageAndTwoTitlesItemHost
+    {
+        void OnRightImageTapped(object tappedObject);
+    }
+}

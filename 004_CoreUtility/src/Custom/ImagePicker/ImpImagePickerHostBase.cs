@@ -1,0 +1,153 @@
+/*
+ * Base view model for screens that show one picked image. Its commands open the shared picker
+ * menu, and a handler on the picker's ImagePicked event stores the returned bytes and copies them
+ * to the parent host. PickedImageBytes sets the mode flags: null bytes mean adding mode and any
+ * bytes mean editing mode. IsAddingImage always sets IsEditingImage to its opposite. PickedImage
+ * returns an explicitly set source when there is one and otherwise builds a source from the bytes.
+ */
+using System.IO;
+using System.Windows.Input;
+using Core.Utility.DialogUtil;
+using Xamarin.Forms;
+
+namespace Core.Utility.Custom.ImagePicker
+{
+    public class ImpImagePickerHostBase : ImpNotifyPropertyChangedBase
+    {
+        public IImagePickerHost ParentImagePickerHostVM { get; protected set; }
+
+        private string _textAddImage;
+        private bool _isAddingImage;
+        private bool _isEditingImage;
+
+        private byte[] _pickedImageBytes;
+        public ContentPage hostPage { get; private set; }
+        public ICommand AddImageCommand { get; private set; }
+        public ICommand EditImageCommand { get; private set; }
+        public ICommand ViewImageCommand { get; private set; }
+        /// <summary>
+        /// The picker is a single shared instance, so every host that is created subscribes to the
+        /// same event, and each pick reaches all of them.
+        /// </summary>
+        private ImagePicker imagePickerInstance = ImagePicker.Instance();
+
+        public ImpImagePickerHostBase(ContentPage page)
+        {
+            this.hostPage = page;
+            IsEditingImage = true;
+            AddImageCommand = new Command(() =>
+            {
+                UpdateImageAsync(false);
+            });
+            EditImageCommand = new Command(() =>
+            {
+                // The current editing flag is passed as hasDelete, so the delete choice appears in
+                // the menu only while an image is shown.
+                UpdateImageAsync(IsEditingImage);
+            });
+
+            ViewImageCommand = new Command(() =>
+            {
+                ViewImage();
+            });
+
+            imagePickerInstance.ImagePicked += (imagePicker, pickerArgs) =>
+            {
+                byte[] imageBytes = pickerArgs.ImageBytes;
+                // Null bytes mean a cancelled or refused pick, or a confirmed delete. A cancel
+                // returns and leaves the stored image as it was; a delete falls through and stores
+                // null, which switches back to adding mode.
+                if (imageBytes == null)
+                {
+                    IsEditingImage = false;
+                    if (!pickerArgs.IsToDelete)
+                    {
+                        return;
+                    }
+                }
+                PickedImageBytes = imageBytes;
+                ParentImagePickerHostVM.PickedImageBytes = PickedImageBytes;
+            };
+
+            TextAddImage = Resx.AppStringResources.new_sensor_set_photo;
+        }
+
+        private void ViewImage()
+        {
+        }
+
+        public string TextAddImage
+        {
+            get { return _textAddImage; }
+            set
+            {
+                _textAddImage = value;
+                OnPropertyChanged("TextAddImage");
+            }
+        }
+
+        public bool IsAddingImage
+        {
+            get { return _isAddingImage; }
+            set
+            {
+                _isAddingImage = value;
+                OnPropertyChanged("IsAddingImage");
+                IsEditingImage = !_isAddingImage;
+            }
+        }
+
+        public bool IsEditingImage
+        {
+            get { return _isEditingImage; }
+            set
+            {
+                _isEditingImage = value;
+                OnPropertyChanged("IsEditingImage");
+            }
+        }
+
+        public byte[] PickedImageBytes
+        {
+            get => _pickedImageBytes;
+            set
+            {
+                // The explicit source is cleared first, so PickedImage falls back to the new bytes
+                // and the change notification shows the new picture.
+                _pickedImage = null;
+                _pickedImageBytes = value;
+                IsAddingImage = (value == null);
+                OnPropertyChanged("PickedImage");
+            }
+        }
+
+        private ImageSource _pickedImage=null;
+        public ImageSource PickedImage
+        {
+            get
+            {
+                if (_pickedImage != null)
+                {
+                    return _pickedImage;
+                }
+                else if (PickedImageBytes != null)
+                {
+                    return ImageSource.FromStream(() => new MemoryStream(PickedImageBytes));
+                }
+
+                return null;
+            }
+            set
+            {
+                _pickedImage = value;
+                OnPropertyChanged("PickedImage");
+            }
+        }
+
+        private void UpdateImageAsync(bool hasDelete)
+        {
+            // Returns at once. The picked bytes arrive later through the ImagePicked handler.
+            imagePickerInstance.showImagePickerDialogAsync(hostPage,hasDelete);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Core.Utility
+{
+    public enum ScanningType
+    {
+        Name,
+        ServiceUUIDScan
+    }
+}

@@ -1,0 +1,9 @@
+using Syncfusion.SfChart.XForms;
+
+namespace Core.Utility.Services
+{
+    public interface IChartService
+    {
+        void UpdateStripLines(SfChart chart);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Core.Utility.Services
+{
+    public interface ISettingsService
+    {
+        void OpenLocationSettings();
+    }
+}

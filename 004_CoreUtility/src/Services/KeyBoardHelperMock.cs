@@ -1,0 +1,12 @@
+/*
+ * Keyboard helper for mockup mode whose HideKeyboard does nothing.
+ */
+namespace Core.Utility.Services
+{
+    public class KeyBoardHelperMock : IKeyboardHelper
+    {
+        public void HideKeyboard()
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Core.Utility
+{
+    public enum UnitType
+    {
+        Metric,
+        Imperial
+    }
+}

@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace Core.DAL.DBModel
+{
+    public enum MethodType
+    {
+        TTF, EA,
+    }
+}

@@ -1,0 +1,5 @@
+namespace Core.DAL.DBModel {
+	public class SensorTemperature {
+		public float Temperature { get; set; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace Core.UI.ViewModels
+{
+    public class AppViewModel
+    {
+        public string HeaderText
+        {
+            get { return "Control Template Demo App"; }
+        }
+    }
+}

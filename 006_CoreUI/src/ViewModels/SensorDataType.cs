@@ -1,0 +1,11 @@
+/*
+ * Two sensor data kinds: offline or online readings.
+ */
+namespace Core.UI.ViewModels
+{
+    public enum SensorDataType
+    {
+        OffLine,
+        Online
+    }
+}

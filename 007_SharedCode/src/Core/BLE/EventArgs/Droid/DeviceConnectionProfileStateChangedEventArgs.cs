@@ -1,0 +1,10 @@
+using Android.Bluetooth;
+using System;
+
+namespace Core.BLE.EventArgs.Droid
+{
+    public class DeviceConnectionProfileStateChangedEventArgs
+    {
+        public ProfileState ProfileState { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Core.BLE.EventArgs.Droid
+{
+    public class ServicesDiscoveredCallbackEventArgs
+    {
+    }
+}
