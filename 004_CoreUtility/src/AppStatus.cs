@@ -7,5 +7,7 @@ namespace Core.Utility
     {
         IsInactive = 0,
         IsActive = 1,
+        Start = 2,
+        Simulated = 3,
     }
 }

@@ -139,7 +139,7 @@ namespace Core.Utility
         public static async Task<IBitmap> GetImageBitmapFromPathAsync(string path)
         {
             Stream stream = await (await FileSystem.Current.GetFileFromPathAsync(path))
-                .OpenAsync(FileAccess.Read);
+                .OpenAsync(PCLStorage.FileAccess.Read);
             var blankImage = BitmapLoader.Current.Create(512, 512);
             await blankImage.Save(CompressedBitmapFormat.Png, 0, stream);
             if(blankImage != null)
@@ -194,7 +194,7 @@ namespace Core.Utility
 			try {
 				var imageFolder = await GetSmartRockImageFolderAsync ();
 				var file = await imageFolder.CreateFileAsync (imageName, CreationCollisionOption.ReplaceExisting);
-				using (Stream stream = await file.OpenAsync (FileAccess.ReadAndWrite)) {
+				using (Stream stream = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite)) {
 					imageStream.CopyTo (stream);
 				}
 				return file;
@@ -209,7 +209,7 @@ namespace Core.Utility
 			try {
 				var imageFolder = await GetSmartRockImageFolderAsync ();
 				var file = await imageFolder.CreateFileAsync (imageName, CreationCollisionOption.ReplaceExisting);
-				using (Stream stream = await file.OpenAsync (FileAccess.ReadAndWrite)) {
+				using (Stream stream = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite)) {
 					stream.Write (image, 0, image.Length);
 				}
 				return file;
@@ -239,7 +239,7 @@ namespace Core.Utility
 			try {
 				var imageFolder = await GetSmartRockImageFolderAsync ();
 				var file = await imageFolder.GetFileAsync (name);
-				return await file.OpenAsync (FileAccess.Read);
+				return await file.OpenAsync(PCLStorage.FileAccess.Read);
 			} catch (Exception e) {
 				Logger.Debug (e);
 				return null;
@@ -252,7 +252,7 @@ namespace Core.Utility
             {
                 var imageFolder = await GetSmartRockImageFolderAsync();
                 var file = await imageFolder.GetFileAsync(name);
-                var fileStream = await file.OpenAsync(FileAccess.Read);
+                var fileStream = await file.OpenAsync(PCLStorage.FileAccess.Read);
                 Stream imageStream = fileStream;
                 return ImageSource.FromStream(() => imageStream);
             }
@@ -269,7 +269,7 @@ namespace Core.Utility
             {
                 var folder = await FileManager.GetSmartRockImageFolderAsync();
                 var file = await folder.GetFileAsync(imageName);
-                using (Stream stream = await file.OpenAsync(FileAccess.ReadAndWrite))
+                using (Stream stream = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
                 {
                     byte[] ImageData = new byte[stream.Length];
                     stream.Read(ImageData, 0, (int)stream.Length);

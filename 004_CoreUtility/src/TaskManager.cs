@@ -98,7 +98,7 @@ namespace Core.Utility
         public static async Task<object> StartNetworkBackgroundTask(Func<CancellationToken?, Task<object>> backAction, string title = null, long autoCanTimeSpan = 999999)
         {
             var isServerReachable = Core.Utility.Properties.AppProperties.Instance().Environment != "Local"
-                && GlobleValues.AppStatus != Status.Simulated;
+                && GlobleValues.AppStatus != AppStatus.Simulated;
             if (isServerReachable)
             {
                 isServerReachable = !(await Core.Utility.Reachability.IsServerReachableAndRunning());

@@ -67,7 +67,7 @@ namespace Core.Utility.Chart
                 var dateTimeStripLineCollection = new DateTimeStripLineCollection();
                 var dateTimeStripLine = new DateTimeStripLine
                 {
-                    Start = chartGraphViewModel.VerticalStripLineStart,
+                    Start = chartGraphViewModel.VerticalStripLineStart ?? default(DateTime),
                     WidthType = DateTimeComponent.Minutes,
                     Width = chartGraphViewModel.VerticalStripLineWidth,
                     StrokeColor = Color.Gray

@@ -33,7 +33,7 @@ namespace Core.Utility.Localization
         /// <summary>
         /// Lazy creates one ResourceManager on first lookup, shared by all instances.
         /// </summary>
-        static readonly Lazy<ResourceManager> ResMgr = new Lazy<ResourceManager>(() => new ResourceManager(ResourceId,typeof(AppStringResources).GetTypeInfo().Assembly));
+        static readonly Lazy<System.Resources.ResourceManager> ResMgr = new Lazy<System.Resources.ResourceManager>(() => new System.Resources.ResourceManager(ResourceId,typeof(AppStringResources).GetTypeInfo().Assembly));
 
         public TranslateExtension()
         {

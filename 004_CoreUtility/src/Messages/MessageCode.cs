@@ -48,7 +48,7 @@ namespace Core.Utility.Messages
         public const int CameraPermissionNoGranted = 40;
 
         public const int InvalidPouringTime = 41;
-        public const int AppIsNotUpToDated = 35;
+        public const int AppIsNotUpToDated = 42;
         public const int NoInternet = 101;
         public const int SyncFailed = 1000;
     }

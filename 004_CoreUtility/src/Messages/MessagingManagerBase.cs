@@ -131,6 +131,14 @@ namespace Core.Utility.Messages
                 {
                     OnDialogLoading(message);
                 }
+                else if (message.Type == MessageType.Error)
+                {
+                    OnError(message);
+                }
+                else if (message.Type == MessageType.Undefine)
+                {
+                    OnUndefine(message);
+                }
             });
         }
     }

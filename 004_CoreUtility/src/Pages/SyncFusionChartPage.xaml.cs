@@ -23,9 +23,10 @@ namespace Core.Utility.Pages
             xAxis.ShowMajorGridLines = false;
             xAxis.LabelCreated += (sender, e) => {
                 // Splits the label on '/' and joins the first two parts with a line break, so
-                // 12/31 shows as 12 above 31. Any further parts are dropped.
+                // 12/31 shows as 12 above 31. Any further parts are dropped; a label without '/'
+                // stays as it is.
                 string[] label = e.LabelContent.Split('/');
-                string labelContent = label[0] + '\n' + label[1];
+                string labelContent = label.Length > 1 ? label[0] + '\n' + label[1] : label[0];
                 e.LabelContent = labelContent;
             };
 
@@ -38,7 +39,7 @@ namespace Core.Utility.Pages
             btnReloadChart.Clicked += BtnReloadChart_Clicked;
         }
 
-        void BtnReloadChart_Clicked(object sender, EventArgs e)
+        void BtnReloadChart_Clicked(object sender, System.EventArgs e)
         {
             
             this.layoutChartContainer.Children.Clear();

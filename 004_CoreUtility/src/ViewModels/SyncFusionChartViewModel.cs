@@ -10,7 +10,6 @@ using System;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using Core.Utility.Custom;
-using Core.Utility.Chart.SelectionBehavior;
 using Core.Utility.Chart;
 
 namespace Core.Utility.ViewModels

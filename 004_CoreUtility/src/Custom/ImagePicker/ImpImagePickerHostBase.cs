@@ -66,7 +66,7 @@ namespace Core.Utility.Custom.ImagePicker
                     }
                 }
                 PickedImageBytes = imageBytes;
-                ParentImagePickerHostVM.PickedImageBytes = PickedImageBytes;
+                ParentImagePickerHostVM?.PickedImageBytes = PickedImageBytes;
             };
 
             TextAddImage = Resx.AppStringResources.new_sensor_set_photo;
