@@ -3,6 +3,9 @@ namespace Core.Utility
     public enum ScanningType
     {
         Name,
-        ServiceUUIDScan
+        ServiceUUIDScan,
+        GUID_ONLY = ServiceUUIDScan,
+        EveryTime = ServiceUUIDScan,
+        SkipWhilConnecting = Name,
     }
 }

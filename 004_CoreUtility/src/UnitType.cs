@@ -3,6 +3,15 @@ namespace Core.Utility
     public enum UnitType
     {
         Metric,
-        Imperial
+        Imperial,
+        C = Metric,
+        Celcius = Metric,
+        Celsius = Metric,
+        CELSIUS = Metric,
+        MetricUnit = Metric,
+        F = Imperial,
+        Fahrenheit = Imperial,
+        FAHRENHEIT = Imperial,
+        UsUnit = Imperial,
     }
 }

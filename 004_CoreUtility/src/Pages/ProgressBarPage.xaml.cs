@@ -26,7 +26,7 @@ namespace Core.Utility.Pages
                 {
                     progress.Progress = arg;
                 },
-                0,                    // Rate
+                16,                   // Rate: milliseconds between frames (0 divides by zero)
                 1000,                 // Length in milliseconds
                 Easing.CubicInOut,    // Lerp algorithm
                 null,                 // Finished callback
