@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using LanviNo.Headless;
 using StandIns;
 using Xamarin.Forms;
@@ -14,10 +15,24 @@ namespace LanviNo.Tests
     {
         public static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "lanvino-test-" + Guid.NewGuid().ToString("N"));
 
+        /// <summary>Starts the app as a new process would, in the Local environment against the stand-in servers.</summary>
         public static Application Start(string appClass = null, string dataFolder = null)
         {
             StandIn.Reset();
-            return Program.Start(new HeadOptions { DataFolder = dataFolder ?? NewDataFolder(), AppClass = appClass });
+            ResetProcessState();
+            return Program.Start(new HeadOptions { DataFolder = dataFolder ?? NewDataFolder(), AppClass = appClass, Environment = "Local", ServerAddress = "127.0.0.1" });
+        }
+
+        /// <summary>The static state a real restart would lose.</summary>
+        static void ResetProcessState()
+        {
+            SetStatic(typeof(Core.Authentication.Model.Account), "_instance", null);
+            SetStatic(typeof(Core.Utility.Services.DeviceInformation), "_deviceUUID", null);
+        }
+
+        static void SetStatic(Type type, string field, object value)
+        {
+            type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Core.Utility.CloudServiceUtility;
 
 namespace Core.Authentication.CloudAuthenticationServices
 {

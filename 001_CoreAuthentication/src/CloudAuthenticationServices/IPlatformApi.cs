@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using Refit;
 using Core.Authentication.Model;
 using System.Threading;
-using Core.Utility.CloudServiceUtility;
 
 namespace Core.Authentication.CloudAuthenticationServices
 {

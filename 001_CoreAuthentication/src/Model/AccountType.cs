@@ -23,6 +23,11 @@ namespace Core.Authentication.Model
         /// <summary>
         /// 当前登录账户
         /// </summary>
-        Current
+        Current,
+        Invalid = Unknown,
+        Cloudbased = Authed,
+        SmartRockCloud = Authed,
+        FaceBook = Authed,
+        SmartRock = Current,
     }
 }

@@ -13,6 +13,8 @@ namespace LanviNo.Headless
     using System.IO;
     using System.Linq;
     using System.Threading;
+    using Core.Authentication.CloudAuthenticationServices;
+    using Core.Authentication.Services;
     using Core.Utility;
     using Core.Utility.Properties;
     using Core.Utility.Services;
@@ -79,11 +81,13 @@ namespace LanviNo.Headless
 
             GlobleValues.RootPath = dataFolder;
             ServiceLocator.RegisterService<IKeyboardHelper>(new KeyBoardHelperMock());
+            ServiceLocator.RegisterService<IHttpMessageHandlerFactory>(new HttpMessageHandlerFactory());
             ServiceLocator.RegisterService<IFileManagerHelper>(new FileManagerHelper());
             ServiceLocator.RegisterService<ISettingsService>(new SettingsService());
             SingletonLocator.RegisterObjectAsSingleton<IReceiverManager>(new ReceiverManager());
             ServiceLocator.RegisterService<IAppInfo>(new AppInfo());
             ServiceLocator.RegisterService<ILocalStorage>(new FileLocalStorage(dataFolder));
+            ServiceLocator.RegisterService<ICloudAuthenticationServiceManager>(new CloudAuthenticationServiceManager());
             ServiceLocator.RegisterService<IDeviceInformation>(new DeviceInformation());
             Localize.Init();
 

@@ -7,7 +7,6 @@
  */
 using Core.Authentication;
 using Core.Authentication.Model;
-using Core.DAL.LanviNo;
 using Core.Utility;
 using Core.Utility.Exceptions;
 using Core.Utility.Services;

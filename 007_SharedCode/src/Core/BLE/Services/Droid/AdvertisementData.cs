@@ -1,6 +1,4 @@
 using System;
-using Javax.Security.Auth;
-using Android.Bluetooth.LE;
 
 namespace Core.BLE.Services.Droid
 {
