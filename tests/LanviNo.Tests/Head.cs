@@ -28,6 +28,11 @@ namespace LanviNo.Tests
         {
             SetStatic(typeof(Core.Authentication.Model.Account), "_instance", null);
             SetStatic(typeof(Core.Utility.Services.DeviceInformation), "_deviceUUID", null);
+            SetStatic(typeof(Core.DAL.DBServices.DALServiceManager), "_instance", null);
+            // The object database keeps open files in memory until every instance is closed.
+            var realm = typeof(Realms.Realm);
+            ((System.Collections.IDictionary)realm.Assembly.GetType("Realms.Store").GetField("Open", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            SetStatic(realm, "_cache", null);
         }
 
         static void SetStatic(Type type, string field, object value)

@@ -1,7 +1,6 @@
 using Core.Utility;
 using Core.DAL.JsonModel;
 using Realms;
-using Core.Utility.LocalDB;
 using System.Linq;
 using Core.Utility.Services;
 using Newtonsoft.Json;

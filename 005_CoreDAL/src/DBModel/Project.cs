@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Core.DAL.JsonModel;
-using Core.DAL.MailEntity;
 using Core.Utility;
 using Core.Utility.Extentions;
 using Core.Utility.Services;
@@ -592,21 +591,21 @@ namespace Core.DAL.DBModel
         [JsonIgnore]
         public DateTime ArchivedDateTime
         {
-            get { return ArchivedAt.RevertDateTimeFromSecond(); }
+            get { return DateTimeTool.RevertDateTimeFromSecond(ArchivedAt); }
         }
         
         [Ignored]
         [JsonIgnore]
         public DateTime DataUpdatedDateTime
         {
-            get { return DataUpdatedAt.RevertDateTimeFromSecond(); }
+            get { return DateTimeTool.RevertDateTimeFromSecond(DataUpdatedAt); }
         }
         
         [Ignored]
         [JsonIgnore]
         public DateTime EditedDateTime
         {
-            get { return EditedAt.RevertDateTimeFromSecond(); }
+            get { return DateTimeTool.RevertDateTimeFromSecond(EditedAt); }
         }
 
         public override bool Equals(object obj)

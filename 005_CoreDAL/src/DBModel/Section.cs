@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Core.Utility;
-using Core.Utility.Enum;
 using Core.Utility.Properties;
 using Core.Utility.Services;
 using Core.DAL.JsonModel;

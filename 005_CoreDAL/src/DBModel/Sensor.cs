@@ -349,7 +349,7 @@ namespace Core.DAL.DBModel
             if (this.ImageLink != null && this.ImageLink != String.Empty)
             {
                 if (this.Image != null)
-                    return await this.Image.ImageBytes.ToImageStream().ConvertPngToJpeg();
+                    return await ImageManipulator.ConvertPngToJpeg(this.Image.ImageBytes.ToImageStream());
                 else
                     return await CacheImageManager.GetAndCacheImage(PropertyGenerator.GetAzureImageURI(ImageLink));
             }
@@ -465,7 +465,7 @@ namespace Core.DAL.DBModel
             {
                 #region Maturity and Strength Data
 
-                if (mix.MethodType == MTMethodType.TTF)
+                if (mix.MethodType == MethodType.TTF)
                 {
                     if (mix.Datum == null) return;
 
@@ -499,7 +499,7 @@ namespace Core.DAL.DBModel
                 //Convert
                 if (AppSettingValues.GetUnit().Equals(UnitType.FAHRENHEIT))
                 {
-                    if (mix.MethodType == MTMethodType.TTF)//TTF
+                    if (mix.MethodType == MethodType.TTF)//TTF
                     {
                         if (B != null && A != null)
                         {

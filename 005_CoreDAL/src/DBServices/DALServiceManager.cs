@@ -147,7 +147,7 @@ namespace Core.DAL.DBServices
 
         public void CleanDBAsyncAtLogout()
         {
-            Realm.GetInstance().Config.EncryptionKey = new byte[233];
+            Realm.GetInstance().Config.EncryptionKey = new byte[64];
 
             Task.Run(() =>
             {

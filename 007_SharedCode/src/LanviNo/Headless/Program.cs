@@ -18,6 +18,7 @@ namespace LanviNo.Headless
     using Core.Utility;
     using Core.Utility.Properties;
     using Core.Utility.Services;
+    using Realms;
     using SharedCode.Utility.Services;
     using StandIns;
     using StandIns.Host;
@@ -80,6 +81,7 @@ namespace LanviNo.Headless
             DeviceManager.ScreenSize.Height = 640;
 
             GlobleValues.RootPath = dataFolder;
+            RealmConfigurationBase.DefaultDirectory = dataFolder;
             ServiceLocator.RegisterService<IKeyboardHelper>(new KeyBoardHelperMock());
             ServiceLocator.RegisterService<IHttpMessageHandlerFactory>(new HttpMessageHandlerFactory());
             ServiceLocator.RegisterService<IFileManagerHelper>(new FileManagerHelper());
@@ -120,7 +122,9 @@ namespace LanviNo.Headless
 
         static Type FindType(string name)
         {
-            return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies()
+                .Concat(Directory.GetFiles(AppContext.BaseDirectory, "Core.*.dll").Select(System.Reflection.Assembly.LoadFrom));
+            return assemblies.Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
                 ?? throw new ArgumentException("No Application class " + name);
         }
     }
