@@ -24,8 +24,7 @@ namespace Core.Azure.Services
             _imageContainerRefName = PropertyGenerator.GetImagesContainerReferenceName();
             _backupFileContainerRefName = PropertyGenerator.GetBackupFileContainerReferenceName();
             _accountUri = PropertyGenerator.GetAzureAcountURI();
-            StorageCredentials storageCredentials = new StorageCredentials("<SAS_TOKEN>");
-            _account = new CloudStorageAccount(storageCredentials, "exampleaccount", null, true);
+            CloudStorageAccount.TryParse(_accountUri, out _account);
             InitBlobClient();
             InitImageContainer();
             InitBackUpFileContainer();

@@ -252,6 +252,26 @@ namespace Cloud
             return child;
         }
 
+        // The app sends neither company_uuid nor platform_users (SyncResponse*), but reads them: its company's entities
+        // carry the company and its projects the users they are for.
+        static void Own(Store store, Session session, JObject stored, bool project)
+        {
+            var company = store.CompanyOf(session);
+            if (company == null)
+            {
+                return;
+            }
+
+            stored["company_uuid"] = company;
+            var users = stored["platform_users"] as JArray ?? new JArray();
+            var user = (string)store.User(session.UserName)["uuid"];
+            if (project && !users.Any(u => (string)u == user))
+            {
+                users.Add(user);
+                stored["platform_users"] = users;
+            }
+        }
+
         // POST backend/api/lanvino/v2/sync/response/ : SyncResponse (what the app was asked to push)
         public static void Respond(Store store, Session session, JObject body)
         {
@@ -272,6 +292,8 @@ namespace Cloud
                 {
                     Apply(stored.Json, project, "sections", ("is_readonly", false), ("is_archived", true), ("is_demo", false));
                 }
+
+                Own(store, session, stored.Json, true);
 
                 foreach (var section in Items(project, "sections"))
                 {
@@ -315,6 +337,7 @@ namespace Cloud
                 }
 
                 Apply(stored.Json, threshold, null, ("is_demo", false));
+                Own(store, session, stored.Json, false);
             }
 
             store.Save();

@@ -51,11 +51,12 @@ namespace StandIns.Host
             foreach (var page in gone)
                 page.SendDisappearing();
             foreach (var page in come)
+                Console.WriteLine($"[screen] {page.GetType().Name} \"{page.Title}\"");
+            foreach (var page in come)
             {
                 if (!shown.Contains(page))
                     continue;
                 page.SendAppearing();
-                Console.WriteLine($"[screen] {page.GetType().Name} \"{page.Title}\"");
                 HeadlessForms.OnPageAppeared(page);
             }
         }

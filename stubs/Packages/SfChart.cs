@@ -1,5 +1,5 @@
 // Stands in for Syncfusion.SfChart.XForms: the chart, its axes, series, strip lines and behaviours as plain Xamarin.Forms
-// objects that hold their (bindable) data; nothing is drawn. The XmlnsDefinition lets XAML that names
+// objects that hold their (bindable) data; nothing is drawn, so an image of a chart is a blank PNG of its size. The XmlnsDefinition lets XAML that names
 // "assembly=Syncfusion.SfChart.XForms" find these types in this assembly.
 [assembly: Xamarin.Forms.XmlnsDefinition("clr-namespace:Syncfusion.SfChart.XForms;assembly=Syncfusion.SfChart.XForms", "Syncfusion.SfChart.XForms")]
 
@@ -259,6 +259,20 @@ namespace Syncfusion.SfChart.XForms
         {
             base.OnBindingContextChanged();
             ChartBindableObject.Inherit(BindingContext, new object[] { PrimaryAxis, SecondaryAxis, Series, XAxes, YAxes });
+        }
+
+        public System.IO.Stream GetStream()
+        {
+            var width = (int)(WidthRequest > 0 ? WidthRequest : 500);
+            var height = (int)(HeightRequest > 0 ? HeightRequest : 300);
+            StandIns.Say.Record("SfChart.GetStream", width + "x" + height);
+            var stream = new System.IO.MemoryStream();
+            using (var image = new SixLabors.ImageSharp.Image<SixLabors.ImageSharp.PixelFormats.Rgba32>(width, height, new SixLabors.ImageSharp.PixelFormats.Rgba32(255, 255, 255)))
+            {
+                SixLabors.ImageSharp.ImageExtensions.SaveAsPng(image, stream);
+            }
+            stream.Position = 0;
+            return stream;
         }
     }
 }

@@ -29,6 +29,10 @@ namespace LanviNo.Tests
             SetStatic(typeof(Core.Authentication.Model.Account), "_instance", null);
             SetStatic(typeof(Core.Utility.Services.DeviceInformation), "_deviceUUID", null);
             SetStatic(typeof(Core.DAL.DBServices.DALServiceManager), "_instance", null);
+            SetStatic(typeof(Core.DAL.APICloudServices.CloudServiceManager), "_current", null);
+            SetStatic(typeof(Core.BLE.GTBLEManager), "_instance", null);
+            SetStatic(typeof(Core.UI.Utility.SelectedProducerManager), "_selectedProducer", null);
+            SetStatic(typeof(Core.UI.Utility.SelectedProducerManager), "_selectedPlantUUIDList", null);
             // The object database keeps open files in memory until every instance is closed.
             var realm = typeof(Realms.Realm);
             ((System.Collections.IDictionary)realm.Assembly.GetType("Realms.Store").GetField("Open", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();

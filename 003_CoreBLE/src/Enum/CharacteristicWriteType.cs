@@ -7,6 +7,7 @@ namespace Core.BLE.Enum
     {
         Default,
         WithResponse,
-        WithoutResponse
+        WithoutResponse,
+        Unknown = Default
     }
 }

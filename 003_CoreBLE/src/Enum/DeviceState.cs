@@ -16,6 +16,8 @@ namespace Core.BLE.Enum
         Unlocking,
         BufferTimeTick,
         ReadingLogData,
-        Limited
+        Limited,
+        Updating = Unlocking,
+        Updated = Unlocked
     }
 }

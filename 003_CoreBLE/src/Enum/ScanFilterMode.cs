@@ -6,6 +6,8 @@ namespace Core.BLE.Enum
     {
         None,//find all devices
         ByName,//find devices with filtered name
-        ByServiceId//find devices with filtered ByServiceId 
+        ByServiceId,//find devices with filtered ByServiceId 
+        NAME_ONLY = ByName,
+        SERVICE_ID_ONLY = ByServiceId
     }
 }

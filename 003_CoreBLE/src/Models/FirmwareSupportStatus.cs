@@ -4,6 +4,8 @@ namespace Core.BLE.Models
     {
 		Supported = 0,
 		OldUnsupported = 1,
-		NewUnsupported = 2
+		NewUnsupported = 2,
+		FirmwareTooOld = OldUnsupported,
+		FirmwareTooNew = NewUnsupported
 	}
 }

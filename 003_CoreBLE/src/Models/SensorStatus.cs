@@ -9,5 +9,7 @@ namespace Core.BLE.Models
         Ack = 4,
         Nack = 5,
         Unknown = 255,
+        NotActivated = Idle,
+        Logging = Active,
 	}
 }

@@ -286,8 +286,7 @@ namespace Core.BLE.Models
             var usePartialDownloading = SupportsPartialDownloading && previousLogCount > 0 && !(previousLogCount > LogCount);
 
             // Assigned to the field, so no change notification is raised for StartingLogCount.
-            if (usePartialDownloading)
-                startingLogCount = previousLogCount;
+            startingLogCount = usePartialDownloading ? previousLogCount : 0;
 
             // When the known count already reaches LogCount nothing is requested from the sensor,
             // and LogData stays empty.

@@ -25,13 +25,13 @@ namespace Core.BLE.Services
         /// Discovered services keyed by service id, filled by subclasses in LoadServicesAsync and
         /// emptied by ClearServices.
         /// </summary>
-        protected readonly Dictionary<Guid, IBLEService> services;
+        protected readonly Dictionary<Guid, IBLEService> services = new Dictionary<Guid, IBLEService>();
 
         /// <summary>
         /// Callbacks per characteristic id. The service id is not part of the key, so two services
         /// with the same characteristic id share one list.
         /// </summary>
-        private Dictionary<Guid, List<Action<byte[]>>> subscriptions;
+        private Dictionary<Guid, List<Action<byte[]>>> subscriptions = new Dictionary<Guid, List<Action<byte[]>>>();
 
         private DeviceState deviceState;
 
@@ -60,7 +60,7 @@ namespace Core.BLE.Services
         /// <summary>
         /// Explicit implementation, reachable only through an ICancellationMaster reference.
         /// </summary>
-        CancellationTokenSource ICancellationMaster.TokenSource { get; set; }
+        CancellationTokenSource ICancellationMaster.TokenSource { get; set; } = new CancellationTokenSource();
         public Guid Id { get; protected set; }
 
         public string Name { get; protected set; }

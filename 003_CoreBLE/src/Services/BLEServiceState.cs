@@ -6,6 +6,8 @@ namespace Core.BLE.Services
     {
         Unknown = 0,
         StartScanning = 3,
-        StopScanning = 4
+        StopScanning = 4,
+        Scanning = StartScanning,
+        NotScanning = StopScanning
     }
 }

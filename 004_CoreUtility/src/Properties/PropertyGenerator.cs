@@ -135,13 +135,22 @@ namespace Core.Utility.Properties
         /// </summary>
         public static string GetAzureImageURI(string imageKey)
         {
-            return string.Format("{0}{1}/{2}", "https://media-storage.example/",
+            var storage = AppProperties.Instance().Environment == "Local" ? "http://127.0.0.1:10000/devstoreaccount1/" : "https://media-storage.example/";
+            return string.Format("{0}{1}/{2}", storage,
                                  PropertyGenerator.GetImagesContainerReferenceName(),
                                  imageKey);
         }
 
+        /// <summary>
+        /// The storage account's connection string; Local is Azurite on this machine (127.0.0.1:10000).
+        /// </summary>
         public static string GetAzureAcountURI()
         {
+            switch (AppProperties.Instance().Environment)
+            {
+                case "Local":
+                    return "UseDevelopmentStorage=true";
+            }
             return "DefaultEndpointsProtocol=https;AccountName=<account-name>;AccountKey=<account-key>";
         }
     }

@@ -58,9 +58,6 @@ namespace Core.DAL.JsonModel
             Sync_status = (int)syncStatusType;
 
             var sectionList = entity.Sections?.Where(section => section.SyncStatus != SyncStatusType.ALREADY_SYNC_ALL).ToList();
-			if (sectionList.Count() == 0)
-                return; 
-			
             foreach (var section in sectionList)
 			{
 				if (syncStatusType == SyncStatusType.PUSH_ALL)

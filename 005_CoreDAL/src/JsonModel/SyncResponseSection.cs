@@ -40,9 +40,6 @@ namespace Core.DAL.JsonModel
 			Sync_status = (int)syncStatusType;
 
 			var sensorsList = entity.Sensors?.ToList();
-			if (sensorsList.Count() == 0) 
-                return;
-
 			foreach (var sensor in sensorsList)
 			{
 				if (syncStatusType == SyncStatusType.PUSH_ALL)

@@ -34,7 +34,7 @@ namespace Core.UI.Models
             {
                 Subtitle.Spans.Add(new Span()
                 {
-                    Text = AppSettingValues.GetUnit() == UnitType.C ? " " + Utility.Services.StringService.GetLocalizedString("all_c_uppercase") : " " + Utility.Services.StringService.GetLocalizedString("all_f_uppercase"),
+                    Text = AppSettingValues.GetUnit() == UnitType.C ? " " + Core.Utility.Services.StringService.GetLocalizedString("all_c_uppercase") : " " + Core.Utility.Services.StringService.GetLocalizedString("all_f_uppercase"),
                     ForegroundColor = Color.Gray
                 });
             }
@@ -52,7 +52,7 @@ namespace Core.UI.Models
                 {
                     Subtitle.Spans.Add(new Span()
                     {
-                        Text = AppSettingValues.GetUnit() == UnitType.C ? " " + Utility.Services.StringService.GetLocalizedString("all_mpa_uppercase") : " " + Utility.Services.StringService.GetLocalizedString("all_psi_uppercase"),
+                        Text = AppSettingValues.GetUnit() == UnitType.C ? " " + Core.Utility.Services.StringService.GetLocalizedString("all_mpa_uppercase") : " " + Core.Utility.Services.StringService.GetLocalizedString("all_psi_uppercase"),
                         ForegroundColor = Color.Gray
                     });
                 }

@@ -39,14 +39,14 @@ namespace Core.UI.SyncTasks
                     GlobleValues.LocationDisableInThisSession = true;
                     MessagingCenter.Send<object, Message>("BLEScanningTaskManager", "message", new Message
                     {
-                        Title = Utility.Services.StringService.GetLocalizedString("location_not_available_title"),
-                        Text = Utility.Services.StringService.GetLocalizedString("location_not_available"),
+                        Title = Core.Utility.Services.StringService.GetLocalizedString("location_not_available_title"),
+                        Text = Core.Utility.Services.StringService.GetLocalizedString("location_not_available"),
                         Code = 34,
                         Type = MessageType.CONFIRM_OPEN_SETTINGS,
-                        OkText = Utility.Services.StringService.GetLocalizedString("all_settings"),
+                        OkText = Core.Utility.Services.StringService.GetLocalizedString("all_settings"),
                         ConfirmAction = () =>
                         {
-                            Utility.ServiceLocator.GetService<Utility.Services.ISettingsService>().OpenLocationSettings();
+                            Core.Utility.ServiceLocator.GetService<Core.Utility.Services.ISettingsService>().OpenLocationSettings();
                         },
                     });
                     return false;
@@ -62,16 +62,16 @@ namespace Core.UI.SyncTasks
                                 {
                                     if (GlobleValues.App == AppType.Lannelor)
                                     {
-                                        await gtBLEManagerInstance?.ScanAsync(mode: ScanFilterMode.SERVICE_ID_ONLY, filter: null, serviceId: SmartRockDevice.ServiceIdentifiers, scanPeriodMS: scanPeriod);
+                                        await gtBLEManagerInstance?.ScanAsync(scanFilterMode: ScanFilterMode.SERVICE_ID_ONLY, nameFilter: null, serviceIds: SmartRockDevice.ServiceIdentifiers, scanPeriod: scanPeriod);
                                     }
                                     else if (GlobleValues.App == AppType.Altabex)
                                     {
-                                        await gtBLEManagerInstance?.ScanAsync(mode: ScanFilterMode.SERVICE_ID_ONLY, filter: null, serviceId: EvraVelDevice.ServiceIdentifiers, scanPeriodMS: scanPeriod);
+                                        await gtBLEManagerInstance?.ScanAsync(scanFilterMode: ScanFilterMode.SERVICE_ID_ONLY, nameFilter: null, serviceIds: EvraVelDevice.ServiceIdentifiers, scanPeriod: scanPeriod);
                                     }
                                 }
                                 else
                                 {
-                                    await gtBLEManagerInstance?.ScanAsync(mode: ScanFilterMode.NAME_ONLY, filter: PropertyGenerator.GetAppBLENameFilter(), serviceId: null, scanPeriodMS: scanPeriod);
+                                    await gtBLEManagerInstance?.ScanAsync(scanFilterMode: ScanFilterMode.NAME_ONLY, nameFilter: PropertyGenerator.GetAppBLENameFilter(), serviceIds: null, scanPeriod: scanPeriod);
                                 }
                                 return true;
                             }
@@ -86,11 +86,11 @@ namespace Core.UI.SyncTasks
                                     GlobleValues.BLEDisableInThisSession = true;
                                     MessagingCenter.Send<object, Message>("BLEScanningTaskManager", "message", new Message
                                     {
-                                        Title = Utility.Services.StringService.GetLocalizedString("ble_not_available_title"),
-                                        Text = Utility.Services.StringService.GetLocalizedString("ble_not_available"),
+                                        Title = Core.Utility.Services.StringService.GetLocalizedString("ble_not_available_title"),
+                                        Text = Core.Utility.Services.StringService.GetLocalizedString("ble_not_available"),
                                         Code = 35,
                                         Type = Device.RuntimePlatform == Device.Android ? MessageType.CONFIRM_OPEN_SETTINGS : MessageType.DEFAULT,
-                                        OkText = Device.RuntimePlatform == Device.Android ? Utility.Services.StringService.GetLocalizedString("all_enable") : Utility.Services.StringService.GetLocalizedString("all_ok_uppercase"),
+                                        OkText = Device.RuntimePlatform == Device.Android ? Core.Utility.Services.StringService.GetLocalizedString("all_enable") : Core.Utility.Services.StringService.GetLocalizedString("all_ok_uppercase"),
                                         ConfirmAction = () =>
                                         {
                                             if (Device.RuntimePlatform == Device.Android)

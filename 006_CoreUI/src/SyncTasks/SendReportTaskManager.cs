@@ -44,7 +44,7 @@ namespace Core.UI.SyncTasks
 
                     var body = string.Format(StringService.GetLocalizedString("email_template_content_part1_sensor_report"), sensor.Name) + string.Format(StringService.GetLocalizedString("email_template_content_part1_sensor_report_body_sc"), sensor.LastUpdateString, project.LocationAddress, project.Name, section.Name, sensor.Name, sensor.LocalPouringTimeString, mixName, plantName, producerName);
 
-                    Mail.Send(mixSubject, body, null, null, null, csvFileAdrress, pdfFileAdrress);
+                    Mail.Send(mixSubject, body, null, null, null, new[] { csvFileAdrress, pdfFileAdrress });
                 }
                 catch (System.Exception e)
                 {

@@ -69,7 +69,7 @@ namespace Core.UI.SyncTasks
                 sensor = null;
                 return result;
             },
-            timeout: 5)) as SensorCalculationTaskResult;
+            autoCanTimeSpan: 5)) as SensorCalculationTaskResult;
         }
     }
 }

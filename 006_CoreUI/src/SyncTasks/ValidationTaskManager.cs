@@ -19,7 +19,7 @@ namespace Core.UI.SyncTasks
             {
                 if (response is NetworkException)
                 {
-                    DialogUtil.Dialog.ShowErrorShort(StringService.GetLocalizedString("all_sync_failed"));
+                    Core.Utility.DialogUtil.Dialog.ShowErrorShort(StringService.GetLocalizedString("all_sync_failed"));
                 }
                 return false;
             }
@@ -45,7 +45,7 @@ namespace Core.UI.SyncTasks
             {
                 if (response is NetworkException)
                 {
-                    DialogUtil.Dialog.ShowErrorShort(StringService.GetLocalizedString("all_sync_failed"));
+                    Core.Utility.DialogUtil.Dialog.ShowErrorShort(StringService.GetLocalizedString("all_sync_failed"));
                 }
                 return false;
             }

@@ -20,7 +20,7 @@ namespace Core.UI.ViewModels
 
         public AboutViewModel (ContentPage page): base(page)
 		{
-            InitializeToolBar(StringService.GetLocalizedString("all_about"), isChevronEnabled: false, isDrawerEnabled: false, lineBreakMode: LineBreakMode.TailTruncation);
+            InitializeToolBar(StringService.GetLocalizedString("all_about"), false, false, lineBreakMode: LineBreakMode.TailTruncation);
 
             PageColor = Core.Utility.GTColor.getColorFromString("#F0EFF5");
             ImageSource = "all_giateclogo.png";

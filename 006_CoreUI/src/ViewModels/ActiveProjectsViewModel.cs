@@ -1,9 +1,5 @@
-using Core.BLE.Interfaces;
-using Core.Cloud;
 using Core.DAL;
 using Core.DAL.DBModel;
-using Core.UI.BLE;
-using Core.UI.Extentions;
 using Core.UI.Models;
 using Core.UI.SyncTasks;
 using Core.UI.Utility;
@@ -25,8 +21,6 @@ using System.Windows.Input;
 using Syncfusion.SfChart.XForms;
 using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
-using Core.Utility.Services.Storage;
-using Core.Utility.Extentions.FileExtention;
 
 namespace Core.UI.ViewModels
 {

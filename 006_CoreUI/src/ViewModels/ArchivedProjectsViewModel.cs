@@ -1,6 +1,5 @@
 using Core.DAL;
 using Core.DAL.DBModel;
-using Core.UI.Extentions;
 using Core.UI.Models;
 using Core.UI.Utility;
 using Core.Utility;

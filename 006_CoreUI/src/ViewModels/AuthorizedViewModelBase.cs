@@ -1,11 +1,9 @@
 using CarouselView.FormsPlugin.Abstractions;
 using Core.Authentication.Model;
-using Core.UI.Messages;
 using Core.UI.Models;
 using Core.UI.Utility;
 using Core.Utility;
 using Core.Utility.Custom;
-using Core.Utility.Devices;
 using Core.Utility.Services;
 using Syncfusion.SfChart.XForms;
 using System.ComponentModel;

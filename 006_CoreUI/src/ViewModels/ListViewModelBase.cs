@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Core.Utility.Custom;
 using Core.DAL.DBServices;
 using Core.Utility.Popup;
-using Core.Utility.Flurry;
 using Xamarin.Forms;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +14,6 @@ using Core.Utility.Messages;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Core.UI.SyncTasks;
-using Core.Utility.ImageManager;
 using System.Threading.Tasks;
 
 namespace Core.UI.ViewModels

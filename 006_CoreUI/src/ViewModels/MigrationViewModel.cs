@@ -12,12 +12,8 @@ using Core.Utility.Custom;
 using Core.Authentication.CloudAuthenticationServices;
 using Core.UI.SyncTasks;
 using Core.Authentication.Model;
-using Core.Utility.ServiceFactory;
-using Core.Utility.Initialization;
 using Core.Utility.Properties;
-using Core.Realm.Utility.ObjectStack;
 using Core.Utility;
-using Core.Realm.Utility.DBWatcher;
 using System.Threading.Tasks;
 using Realms;
 

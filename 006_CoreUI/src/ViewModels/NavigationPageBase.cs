@@ -10,13 +10,8 @@ using Core.UI.SyncTasks;
 using Core.UI.Views;
 using Core.Utility.Messages;
 using Core.Utility.Properties;
-using Core.Utility.Initialization;
-using Core.Utility.ServiceFactory;
-using Core.Realm.Utility.ObjectStack;
 using Core.Utility.Services;
 using Core.DAL.DBModel;
-using Core.DAL.DBModel.APIRequestModel;
-using Core.DAL.DBModel.APIResponseModel;
 
 namespace Core.UI.ViewModels
 {
@@ -108,7 +103,7 @@ namespace Core.UI.ViewModels
 			});
 		}
 
-		public void TraceEvent(string eventName, string text)
+		public void TraceEvent(string eventName, string text = null)
 		{
 			
 			MessagingCenter.Send<object, Message>(this, "message", new Message()
@@ -203,7 +198,7 @@ namespace Core.UI.ViewModels
 		bool _isSortVisible;
 		bool _isMenuImageVisible;
 
-		public void InitializeToolBar(string title, bool isMainPage, bool isOptionVisible, ICommand moreOptionsMenuCommand = null, bool isSortVisible = false, LineBreakMode lineBreakMode = LineBreakMode.TailTruncation, bool isMenuImageVisible = true)
+		public void InitializeToolBar(string title, bool isMainPage = false, bool isOptionVisible = false, ICommand moreOptionsMenuCommand = null, bool isSortVisible = false, LineBreakMode lineBreakMode = LineBreakMode.TailTruncation, bool isMenuImageVisible = true)
 		{
 			switch(AppProperties.Instance().Environment)
 			{

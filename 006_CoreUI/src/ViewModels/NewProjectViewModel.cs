@@ -7,7 +7,6 @@ using Core.Utility.Messages;
 using Core.UI.SyncTasks;
 using Core.Utility;
 using System.Threading.Tasks;
-using Core.Utility.ServiceFactory;
 
 namespace Core.UI.ViewModels
 {

@@ -17,7 +17,6 @@ using Core.Utility;
 using Core.Utility.Services;
 using Core.Utility.Messages;
 using Core.DAL.DBModel;
-using Core.DAL.Service;
 using Core.UI.Utility;
 using Core.UI.Views;
 using Core.UI.SyncTasks;
@@ -136,7 +135,7 @@ namespace Core.UI.ViewModels
 				ActionWithResultDateTime = async (obj) =>
 				{
 					DateTime selectedDate = obj;
-                    if (await this.IsValidPouringTime(selectedDate.GetUTCSecondsFromLocalDatetime()))
+                    if (await this.IsValidPouringTime(DateTimeTool.GetUTCSecondsFromLocalDatetime(selectedDate)))
                     {
                         SelectedDate = selectedDate;
                     }
@@ -240,8 +239,8 @@ namespace Core.UI.ViewModels
 
 			set
 			{
-				if (value == Entity.LocalPouringTime || value.ConvertDateTimeToTimestampInSecond() ==
-					 Entity.LocalPouringTime.ConvertDateTimeToTimestampInSecond())
+				if (value == Entity.LocalPouringTime || DateTimeTool.ConvertDateTimeToTimestampInSecond(value) ==
+					 DateTimeTool.ConvertDateTimeToTimestampInSecond(Entity.LocalPouringTime))
 				{
 					OnPropertyChanged("TextSelectedDate");
 					return;
@@ -332,7 +331,7 @@ namespace Core.UI.ViewModels
 		private async Task<bool> ActivateSensor() {
 			if (_device is EvraVelDevice evravelDevice) {
 				var cts = new System.Threading.CancellationTokenSource();
-				var dialog = DialogUtil.Dialog.ShowLoadingMessage(StringService.GetLocalizedString("sensor_data_connecting"), cts);
+				var dialog = Core.Utility.DialogUtil.Dialog.ShowLoadingMessage(StringService.GetLocalizedString("sensor_data_connecting"), cts);
 				try {
 					if (await GTBLEManager.Instance().ConnectToDeviceAsync(evravelDevice, cancellationToken: cts.Token)) {
 						dialog.Title = StringService.GetLocalizedString("sensor_data_activating");
@@ -527,7 +526,7 @@ namespace Core.UI.ViewModels
 			get
 			{
 				var selectedDate = SelectedDate;
-				if (SelectedDate.ConvertDateTimeToTimestampInSecond() > 0)
+				if (DateTimeTool.ConvertDateTimeToTimestampInSecond(SelectedDate) > 0)
 				{
 					IsPouringTimeAvailable = true;
 					return  selectedDate.ToString("MMM dd, yyyy") + " " + StringService.GetLocalizedString("all_at") + " " + selectedDate.ToString("t");

@@ -3,11 +3,8 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Core.DAL.DBModel;
-using Core.UI.Details;
 using Core.Utility;
-using Core.Utility.Extensions;
 using Core.Utility.Services;
-using LanviNo.Resx;
 using Xamarin.Forms;
 using Core.Utility.Messages;
 using System.Windows.Input;
@@ -51,7 +48,7 @@ namespace Core.UI.ViewModels
 
 
 
-                InitializeToolBar(StringService.GetLocalizedString("new_threshold_title_edit"), leftMenuCollection: false, modeCollection: false, deleteCommand: null, hasSaveingOption: false, titleLineBreakMode: LineBreakMode.TailTruncation, alwaysEditing: true);
+                InitializeToolBar(StringService.GetLocalizedString("new_threshold_title_edit"), false, false, null, false, LineBreakMode.TailTruncation);
 
                 ButtonText = StringService.GetLocalizedString("all_update");
             }
@@ -64,7 +61,7 @@ namespace Core.UI.ViewModels
 
                 OpenPageFor = DetailPageOpenType.Create;
 
-                InitializeToolBar(StringService.GetLocalizedString("new_threshold_title_new"), leftMenuCollection: false, modeCollection: false, deleteCommand: null, hasSaveingOption: false, titleLineBreakMode: LineBreakMode.TailTruncation, alwaysEditing: true);
+                InitializeToolBar(StringService.GetLocalizedString("new_threshold_title_new"), false, false, null, false, LineBreakMode.TailTruncation);
 
                 ButtonText = StringService.GetLocalizedString("all_done");
             }

@@ -1,6 +1,5 @@
 using Core.DAL.APICloudServices;
 using Core.DAL.DBModel;
-using Core.DAL.Services;
 using Core.UI.Models;
 using Core.UI.SyncTasks;
 using Core.UI.Utility;

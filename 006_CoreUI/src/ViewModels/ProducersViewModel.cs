@@ -1,7 +1,6 @@
 using Core.Authentication.Services;
 using Core.DAL.APICloudServices;
 using Core.DAL.DBModel;
-using Core.DAL.Services;
 using Core.UI.Models;
 using Core.UI.SyncTasks;
 using Core.UI.Utility;
@@ -195,7 +194,7 @@ namespace Core.UI.ViewModels
                 // Contact Us Dialog
                 Type = MessageType.ContactUsDialog,
                 // Binding Content
-                ReferenceContentPage = ContextPage,
+                ReferenceContentPage = (ContentPage)ContextPage,
                 // Data to receipient
                 ContactDetails = sendDataOut
             });

@@ -6,6 +6,7 @@ namespace Core.UI.ViewModels
     public enum SCMixesPageOpenType
     {
         Selection,
-        View
+        View,
+        Select = Selection,
     }
 }

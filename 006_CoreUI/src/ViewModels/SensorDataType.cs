@@ -6,6 +6,7 @@ namespace Core.UI.ViewModels
     public enum SensorDataType
     {
         OffLine,
-        Online
+        Online,
+        OnLine = Online,
     }
 }

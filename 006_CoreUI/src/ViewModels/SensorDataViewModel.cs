@@ -763,7 +763,7 @@ namespace Core.UI.ViewModels
 
         private void AddImageAsync()
         {
-            _imagePickerInstance.showImagePickerDialogAsync((ContentPage)ContextPage);
+            _imagePickerInstance.showImagePickerDialogAsync((ContentPage)ContextPage, false);
         }
 
         private void OnImagePicked(object imagePicker, ImagePickedEventArgs pickerArgs)

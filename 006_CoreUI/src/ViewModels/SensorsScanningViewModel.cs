@@ -15,10 +15,8 @@ using Core.Utility.Messages;
 using Core.Utility.Services;
 using Realms;
 using Xamarin.Forms;
-using Core.UI.Services;
 using System.Threading.Tasks;
 using Core.DAL.DBServices;
-using Core.BLE.Models.UUIDValueModels;
 using Acr.UserDialogs;
 using Core.UI.Utility;
 using Core.UI.Views;
@@ -27,7 +25,6 @@ using Core.BLE.Services;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using CarouselView.FormsPlugin.Abstractions;
-using Core.DAL.AzureDTO;
 
 
 namespace Core.UI.ViewModels

@@ -3,14 +3,11 @@ using Core.BLE;
 using Core.BLE.EventArgs;
 using Core.BLE.Models;
 using Core.DAL.DBModel;
-using Core.UI.DALMockData;
 using Core.UI.Models;
-using Core.UI.Services;
 using Core.UI.SyncTasks;
 using Core.UI.Utility;
 using Core.UI.Views;
 using Core.Utility;
-using Core.Utility.AppNotifications;
 using Core.Utility.Custom;
 using Core.Utility.DialogUtil;
 using Core.Utility.Extentions;
@@ -18,7 +15,6 @@ using Core.Utility.Messages;
 using Core.Utility.Popup;
 using Core.Utility.Properties;
 using Core.Utility.Services;
-using Core.Utility.UserInterface;
 using Plugin.Share;
 using Realms;
 using System;
@@ -383,7 +379,7 @@ namespace Core.UI.ViewModels
                         if(sensor != null)
                         {
                             var cts = new System.Threading.CancellationTokenSource();
-                            IProgressDialog dialog = DialogUtil.Dialog.ShowLoadingMessage(StringService.GetLocalizedString("sensor_data_connecting"), cts);
+                            IProgressDialog dialog = Core.Utility.DialogUtil.Dialog.ShowLoadingMessage(StringService.GetLocalizedString("sensor_data_connecting"), cts);
 
                             try
                             {
@@ -430,7 +426,7 @@ namespace Core.UI.ViewModels
                     if (sensor != null)
                     {
 						var cts = new System.Threading.CancellationTokenSource();
-                        IProgressDialog dialog = DialogUtil.Dialog.ShowLoadingMessage("Connecting", cts);
+                        IProgressDialog dialog = Core.Utility.DialogUtil.Dialog.ShowLoadingMessage("Connecting", cts);
                         try
                         {
                             if(await GTBLEManager.Instance().ConnectToDeviceAsync(sensor, default(ConnectParameters), cts.Token))

@@ -1,5 +1,4 @@
 using Core.DAL.DBModel;
-using Core.UI.Services;
 using Core.Utility;
 using Core.Utility.Custom;
 using Core.Utility.Services;

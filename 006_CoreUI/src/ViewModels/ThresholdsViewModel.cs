@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.DAL.DBModel;
 using Core.UI.Models;
-using Core.UI.Pages;
 using Core.Utility;
 using Core.Utility.Custom;
 using Core.Utility.Messages;
 using Core.Utility.Services;
-using Core.Utility.ViewPages;
 using Realms;
 using Xamarin.Forms;
 

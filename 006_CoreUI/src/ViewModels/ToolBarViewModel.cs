@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using Core.Utility;
 using Core.Utility.Custom;
-using Core.Utility.Templates;
 using Xamarin.Forms;
 
 namespace Core.UI.ViewModels

@@ -16,7 +16,7 @@ using Core.BLE.EventArgs;
 
 namespace Core.BLE.Services.Mock
 {
-    public class IDeviceMock : IBLEDevice, IDisposable, Core.Utility.Extentions.ICancellationMaster, ICancellationMaster
+    public class IDeviceMock : IBLEDevice, IDisposable, Core.Utility.Extentions.ICancellationMaster
     {
         /// <summary>
         /// Starts with an empty delegate, so changeState can Invoke without a null check.

@@ -3,7 +3,6 @@ using Core.UI.Views.Tutorials.Templates;
 using Core.Utility;
 using Core.Utility.Messages;
 using Core.Utility.Pages.CarouselViews;
-using Core.Utility.Pages.Custom;
 using Core.Utility.Popup;
 using Core.Utility.Properties;
 using Core.Utility.Services;
@@ -181,10 +180,10 @@ namespace Core.UI.ViewModels.Tutorials
             , Dictionary<string, string> walkthroughContents
             , bool isNextVisible)
         {
-            WelcomeWalkthroughView WelcomeWalkthroughView = null;
+            Views.Tutorials.Templates.WelcomeWalkthroughView WelcomeWalkthroughView = null;
             foreach (KeyValuePair<string, string> entry in walkthroughContents)
             {
-                WelcomeWalkthroughView = new WelcomeWalkthroughView
+                WelcomeWalkthroughView = new Views.Tutorials.Templates.WelcomeWalkthroughView
                 {
                     BindingContext = new
                     {

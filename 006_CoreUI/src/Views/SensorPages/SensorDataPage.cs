@@ -2,12 +2,10 @@ using System;
 using Xamarin.Forms;
 
 using Core.BLE.Models;
-using Core.BLE.IO;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.Utility;
 using Core.Utility.Chart;
-using Core.Utility.Helpers;
 using Core.Utility.Services;
 
 using Core.UI.ViewModels;

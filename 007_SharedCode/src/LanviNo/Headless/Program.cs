@@ -4,8 +4,9 @@
  * Application and runs its main loop in real time until stopped. Tests start the app through Start as well.
  *
  * Options: --data <folder> (default ./data), --env <Production|Testing|Development|Local>, --server <address of
- * the Local environment's server>, --app <Application class to load instead, e.g. Core.Utility.App>, and a
- * lanvino://share/<uuid> or lanvino://share_mix/<uuid> link to import.
+ * the Local environment's server>, --app <Application class to load instead, e.g. Core.Utility.App>, --sensors <JSON
+ * file of the simulated BLE sensors (default: sensors.json beside the program)>, and a lanvino://share/<uuid> or
+ * lanvino://share_mix/<uuid> link to import.
  */
 namespace LanviNo.Headless
 {
@@ -15,6 +16,9 @@ namespace LanviNo.Headless
     using System.Threading;
     using Core.Authentication.CloudAuthenticationServices;
     using Core.Authentication.Services;
+    using Core.BLE.Services;
+    using Core.DAL.APICloudServices;
+    using Core.UI.Utility;
     using Core.Utility;
     using Core.Utility.Properties;
     using Core.Utility.Services;
@@ -34,6 +38,8 @@ namespace LanviNo.Headless
 
         public string AppClass { get; set; }
 
+        public string Sensors { get; set; } = Path.Combine(AppContext.BaseDirectory, "sensors.json");
+
         public string Link { get; set; }
 
         public static HeadOptions Parse(string[] args)
@@ -47,6 +53,7 @@ namespace LanviNo.Headless
                     case "--env": options.Environment = args[++i]; break;
                     case "--server": options.ServerAddress = args[++i]; break;
                     case "--app": options.AppClass = args[++i]; break;
+                    case "--sensors": options.Sensors = args[++i]; break;
                     default: options.Link = args[i]; break;
                 }
             }
@@ -81,15 +88,17 @@ namespace LanviNo.Headless
             DeviceManager.ScreenSize.Height = 640;
 
             GlobleValues.RootPath = dataFolder;
+            ServiceLocator.RegisterService<IBLEServiceManager>(SimulatedBle.FromFile(options.Sensors));
             RealmConfigurationBase.DefaultDirectory = dataFolder;
             ServiceLocator.RegisterService<IKeyboardHelper>(new KeyBoardHelperMock());
             ServiceLocator.RegisterService<IHttpMessageHandlerFactory>(new HttpMessageHandlerFactory());
             ServiceLocator.RegisterService<IFileManagerHelper>(new FileManagerHelper());
+            ServiceLocator.RegisterService<INavigationService>(new ViewNavigationService());
             ServiceLocator.RegisterService<ISettingsService>(new SettingsService());
             SingletonLocator.RegisterObjectAsSingleton<IReceiverManager>(new ReceiverManager());
             ServiceLocator.RegisterService<IAppInfo>(new AppInfo());
             ServiceLocator.RegisterService<ILocalStorage>(new FileLocalStorage(dataFolder));
-            ServiceLocator.RegisterService<ICloudAuthenticationServiceManager>(new CloudAuthenticationServiceManager());
+            ServiceLocator.RegisterService<ICloudAuthenticationServiceManager>(CloudServiceManager.Current);
             ServiceLocator.RegisterService<IDeviceInformation>(new DeviceInformation());
             Localize.Init();
 
@@ -116,6 +125,7 @@ namespace LanviNo.Headless
                 if (type == "share" || type == "share_mix")
                     GlobleValues.ImportUri = new Uri(options.Link);
             }
+            ShareHelper.ImportAsync();
             GlobleValues.AppStatus = AppStatus.Start;
             return app;
         }

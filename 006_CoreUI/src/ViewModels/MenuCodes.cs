@@ -1,0 +1,27 @@
+/*
+ * Codes of the menu items of the project and sensor lists, and of the messages they show.
+ */
+namespace Core.UI.ViewModels
+{
+    public enum ProjectMenuCode
+    {
+        Share,
+        Archive,
+        Edit,
+        Delete
+    }
+
+    public enum MoreMenuCode
+    {
+        ActivateSensor,
+        ResetSensor,
+        ShareProject
+    }
+
+    public enum OpenSelectItemMessageCode
+    {
+        NoData,
+        ActivateSensor,
+        ResetSensor
+    }
+}
