@@ -4,5 +4,5 @@ set -eo pipefail
 cd "$(dirname "$0")"
 dotnet build LanviNo.sln -nologo -v q
 source services.sh
-dotnet test tests/LanviNo.Tests/LanviNo.Tests.csproj --no-build -nologo 2>&1 | tee /tmp/lanvino-test.log
-grep -E '^(Passed|Failed)!' /tmp/lanvino-test.log | sed -E 's/.*Failed: +([0-9]+), Passed: +([0-9]+).*/\2 passed, \1 failed/'
+dotnet test tests/LanviNo.Tests/LanviNo.Tests.csproj --no-build -nologo 2>&1 | tee ${TMPDIR:-/tmp}/lanvino-test.log
+grep -E '^(Passed|Failed)!' ${TMPDIR:-/tmp}/lanvino-test.log | sed -E 's/.*Failed: +([0-9]+), Passed: +([0-9]+).*/\2 passed, \1 failed/'

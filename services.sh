@@ -4,24 +4,24 @@
 # service only) on 127.0.0.1:10000 with the app's containers. Sourced by run-tests.sh and start.sh after the build.
 cd "$(dirname "${BASH_SOURCE[0]}")"
 services_pids=()
-stop_services() { for pid in "${services_pids[@]}" $(cat /tmp/lanvino-azurite.pid 2>/dev/null); do kill "$pid" 2>/dev/null; done; rm -f /tmp/lanvino-azurite.pid; }
-rm -f /tmp/lanvino-azurite.pid
+stop_services() { for pid in "${services_pids[@]}" $(cat ${TMPDIR:-/tmp}/lanvino-azurite.pid 2>/dev/null); do kill "$pid" 2>/dev/null; done; rm -f ${TMPDIR:-/tmp}/lanvino-azurite.pid; }
+rm -f ${TMPDIR:-/tmp}/lanvino-azurite.pid
 trap stop_services EXIT
 wait_port() { for _ in $(seq 1 100); do (echo > "/dev/tcp/127.0.0.1/$1") 2>/dev/null && return 0; sleep 0.2; done; echo "port $1 did not open" >&2; return 1; }
 
-dotnet stubs/Cloud/bin/Debug/net10.0/Cloud.dll --urls http://127.0.0.1:8000 > /tmp/lanvino-cloud.log 2>&1 &
+dotnet stubs/Cloud/bin/Debug/net10.0/Cloud.dll --urls http://127.0.0.1:8000 > ${TMPDIR:-/tmp}/lanvino-cloud.log 2>&1 &
 services_pids+=($!)
 wait_port 8000
 
-# Azurite keeps its blobs in a new /tmp/lanvino-azurite; its pid is in /tmp/lanvino-azurite.pid (a test stops and
+# Azurite keeps its blobs in a new ${TMPDIR:-/tmp}/lanvino-azurite; its pid is in ${TMPDIR:-/tmp}/lanvino-azurite.pid (a test stops and
 # restarts it). npm installs it into node_modules here, which git ignores.
 azurite=3.37.0
 grep -qs "\"version\": \"$azurite\"" node_modules/azurite/package.json ||
-    npm install --no-save --no-audit --no-fund --prefix "$PWD" "azurite@$azurite" > /tmp/lanvino-npm.log 2>&1
-rm -rf /tmp/lanvino-azurite
-"$PWD/node_modules/.bin/azurite-blob" --blobHost 127.0.0.1 --blobPort 10000 --location /tmp/lanvino-azurite --silent \
-    --loose --skipApiVersionCheck --disableTelemetry > /tmp/lanvino-azurite.log 2>&1 &
-echo $! > /tmp/lanvino-azurite.pid
+    npm install --no-save --no-audit --no-fund --prefix "$PWD" "azurite@$azurite" > ${TMPDIR:-/tmp}/lanvino-npm.log 2>&1
+rm -rf ${TMPDIR:-/tmp}/lanvino-azurite
+"$PWD/node_modules/.bin/azurite-blob" --blobHost 127.0.0.1 --blobPort 10000 --location ${TMPDIR:-/tmp}/lanvino-azurite --silent \
+    --loose --skipApiVersionCheck --disableTelemetry > ${TMPDIR:-/tmp}/lanvino-azurite.log 2>&1 &
+echo $! > ${TMPDIR:-/tmp}/lanvino-azurite.pid
 wait_port 10000
 # Creates container $1 (public blob read if $2 = blob), signed with the development storage's well-known key.
 azurite_container() {

@@ -62,7 +62,7 @@ namespace LanviNo.Tests
         /// <summary>Stops the Azurite that services.sh started, runs body, then starts it again with the same command line.</summary>
         static void WithAzuriteStopped(Action body)
         {
-            const string pidFile = "/tmp/lanvino-azurite.pid";
+            var pidFile = Path.Combine(Path.GetTempPath(), "lanvino-azurite.pid");
             var pid = int.Parse(File.ReadAllText(pidFile));
             var argv = File.ReadAllText($"/proc/{pid}/cmdline").TrimEnd('\0').Split('\0');
             Process.Start("kill", pid.ToString()).WaitForExit();
@@ -73,7 +73,7 @@ namespace LanviNo.Tests
             }
             finally
             {
-                var start = new ProcessStartInfo("bash") { ArgumentList = { "-c", "\"$@\" < /dev/null > /tmp/lanvino-azurite.log 2>&1 & echo $! > " + pidFile, "azurite" } };
+                var start = new ProcessStartInfo("bash") { ArgumentList = { "-c", "\"$@\" < /dev/null > " + Path.Combine(Path.GetTempPath(), "lanvino-azurite.log") + " 2>&1 & echo $! > " + pidFile, "azurite" } };
                 argv.ToList().ForEach(start.ArgumentList.Add);
                 Process.Start(start).WaitForExit();
                 WaitPort(true);
