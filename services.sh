@@ -9,6 +9,10 @@ rm -f ${TMPDIR:-/tmp}/lanvino-azurite.pid
 trap stop_services EXIT
 wait_port() { for _ in $(seq 1 100); do (echo > "/dev/tcp/127.0.0.1/$1") 2>/dev/null && return 0; sleep 0.2; done; echo "port $1 did not open" >&2; return 1; }
 
+# The PDF reports are written in DejaVu Sans, which PdfSharpCore finds among the system fonts.
+[ -f /usr/share/fonts/truetype/dejavu/DejaVuSans.ttf ] ||
+    { apt-get update && apt-get install -y fonts-dejavu-core; } > ${TMPDIR:-/tmp}/lanvino-apt.log 2>&1
+
 dotnet stubs/Cloud/bin/Debug/net10.0/Cloud.dll --urls http://127.0.0.1:8000 > ${TMPDIR:-/tmp}/lanvino-cloud.log 2>&1 &
 services_pids+=($!)
 wait_port 8000

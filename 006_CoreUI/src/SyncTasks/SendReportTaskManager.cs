@@ -33,7 +33,7 @@ namespace Core.UI.SyncTasks
                             break;
                     }
 
-                    var mixSubject = string.Format(StringService.GetLocalizedString("email_templatesubject_report"), subject, sensor.Name, project.Name);
+                    var mixSubject = string.Format(StringService.GetLocalizedString("email_templatesubject_report"), subject, sensor.Name, project?.Name);
                     var mix = sensor.Mix;
                     var plant = mix?.Plant;
                     var plantName = plant?.Name;
@@ -42,7 +42,7 @@ namespace Core.UI.SyncTasks
                     producerName = string.IsNullOrEmpty(producerName) ? "-" : producerName;
                     var mixName = string.IsNullOrEmpty(mix?.Name) ? "-" : mix.Name;
 
-                    var body = string.Format(StringService.GetLocalizedString("email_template_content_part1_sensor_report"), sensor.Name) + string.Format(StringService.GetLocalizedString("email_template_content_part1_sensor_report_body_sc"), sensor.LastUpdateString, project.LocationAddress, project.Name, section.Name, sensor.Name, sensor.LocalPouringTimeString, mixName, plantName, producerName);
+                    var body = string.Format(StringService.GetLocalizedString("email_template_content_part1_sensor_report"), sensor.Name) + string.Format(StringService.GetLocalizedString("email_template_content_part1_sensor_report_body_sc"), sensor.LastUpdateString, project?.LocationAddress, project?.Name, section?.Name, sensor.Name, sensor.LocalPouringTimeString, mixName, plantName, producerName);
 
                     Mail.Send(mixSubject, body, null, null, null, new[] { csvFileAdrress, pdfFileAdrress });
                 }
