@@ -762,6 +762,8 @@ namespace Core.DAL.DBModel
             VersusTool<Sensor, Sensor>.CopyPrimitiveFields(this,sensor);
 
             sensor.Image = this.Image;
+            sensor.Mix = this.Mix;
+            sensor.Threshold = this.Threshold;
             sensor.SetTemperatures(this.TemperaturesData);
             sensor.SetHumidities(this.HumiditiesData);
 

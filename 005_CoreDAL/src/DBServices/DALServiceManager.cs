@@ -963,6 +963,9 @@ namespace Core.DAL.DBServices
             try
             {
                 VersusTool<Sensor, Sensor>.CopyPrimitiveFields(entity, dbEntity);
+                dbEntity.Mix = entity.Mix;
+                dbEntity.Threshold = entity.Threshold;
+                dbEntity.Image = entity.Image;
                 dbEntity.EditedAt = DateTimeTool.GetUTCDateTimeStampInSecond();
 
                 return CommitTransaction();

@@ -97,8 +97,8 @@ namespace Core.UI.ViewModels
 			{
 				MessagingCenter.Send<object, Message>(this, "message", new Message()
 				{
-					Type = MessageType.INFO,
-					Text = StringService.GetLocalizedString("all_image_save_failed"),
+					Type = MessageType.ErrorMessage,
+					Text = StringService.GetLocalizedString("all_save_fail"),
 				});
 			}
 		}

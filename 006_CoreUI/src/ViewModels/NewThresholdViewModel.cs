@@ -458,7 +458,7 @@ namespace Core.UI.ViewModels
                 Entity.TempLimitUpper = null;
             }
 
-            if (!IsOptionStrengthActive)
+            if (!IsOptionStrengthActive && (GlobleValues.App == AppType.Enginner || GlobleValues.App == AppType.Test))
             {
                 Entity.StrengthLimit = null;
 
@@ -497,7 +497,7 @@ namespace Core.UI.ViewModels
                 MessagingCenter.Send<object, Message>(this, "message", new Message()
                 {
                     Type = MessageType.Error,
-                    Text = StringService.GetLocalizedString("all_image_save_fail"),
+                    Text = StringService.GetLocalizedString("all_save_fail"),
                 });
             }
         }
@@ -527,7 +527,7 @@ namespace Core.UI.ViewModels
 
             if (IsOptionTemperatureActive)
             {
-                if (_minimumTemperatureInput == string.Empty)
+                if (!double.TryParse(_minimumTemperatureInput, NumberStyles.Any, CultureInfo.InvariantCulture, out _))
                 {
                     MessagingCenter.Send<object, Message>(this, "message", new Message()
                     {
@@ -539,7 +539,7 @@ namespace Core.UI.ViewModels
                     return false;
 
                 }
-                if (_maximumTemperatureInput == string.Empty)
+                if (!double.TryParse(_maximumTemperatureInput, NumberStyles.Any, CultureInfo.InvariantCulture, out _))
                 {
                     MessagingCenter.Send<object, Message>(this, "message", new Message()
                     {
@@ -594,7 +594,7 @@ namespace Core.UI.ViewModels
             if (IsOptionStrengthActive)
             {
                 msg = GlobleValues.App == AppType.Enginner || GlobleValues.App == AppType.Test ? StringService.GetLocalizedString("new_threshold_warn_empty_strength") : StringService.GetLocalizedString("new_threshold_warn_empty_humidity");
-                if (_strengthOrHumidityInput == string.Empty)
+                if (!double.TryParse(_strengthOrHumidityInput, NumberStyles.Any, CultureInfo.InvariantCulture, out _))
                 {
                     MessagingCenter.Send<object, Message>(this, "message", new Message()
                     {

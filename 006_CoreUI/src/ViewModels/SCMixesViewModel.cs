@@ -143,11 +143,10 @@ namespace Core.UI.ViewModels
             {
                 if (!AboutToLeave)
                 {
-                    AboutToLeave = true;
-
                     // Case 1: LanviNo Mix即用于在Create SmartConcerte 选择Mix Design的，故为Selected Only
                     if (OpenPageFor == SCMixesPageOpenType.Select)
                     {
+                        AboutToLeave = true;
                         SelectedMix = _selectedItem.DBEntity;
                         ServiceLocator.GetService<INavigationService>().GoBack();
                     }

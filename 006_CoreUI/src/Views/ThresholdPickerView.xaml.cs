@@ -15,8 +15,6 @@ namespace Core.UI.Views
             BindingContext = ViewModel;
 
 			InitializeComponent ();
-
-			BindingContext = this;
 		}
 
 	}
