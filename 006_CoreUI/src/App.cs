@@ -2,6 +2,7 @@
  * The LanviNo application: applies the theme, configures the page keys, subscribes the message
  * handlers and starts at the splash page, which starts the background services.
  */
+using Core.UI.SyncTasks;
 using Core.UI.Utility;
 using Core.Utility;
 using Core.Utility.Messages;
@@ -30,6 +31,9 @@ namespace Core.UI
         public static void InitBackgroundServices()
         {
             HeartBeat.Instance().Start();
+            AzureImageUpladingTaskManager.StartTimerForUploadAllImages();
+            AzureFileUpladingTaskManager.UploadBackupRealmFile();
+            SyncDeviceInfoTaskManager.CheckAppVersion();
         }
 
         protected override void OnSleep()

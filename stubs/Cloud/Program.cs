@@ -2,6 +2,7 @@
 // environment, http://127.0.0.1:8000/. Users, companies, producers (plants, mixes, style, logo), the latest app version
 // and the demo project come from seed.json; what the app syncs is kept in memory (and in the --data file if given).
 // Request bodies sent gzipped are decompressed; every request is recorded and listed by GET /_standin/requests.
+// PUT /_standin/latest_app_version with {app_version, force_update} replaces the seed's answer (tests).
 // Options: --urls URL (default http://127.0.0.1:8000), --seed FILE (default seed.json beside the program),
 // --data FILE (load and save the synced state), --page-size N (projects pulled per sync round, default 20).
 namespace Cloud
@@ -80,6 +81,15 @@ namespace Cloud
                 return Results.Ok();
             }));
             app.MapGet("/_standin/state", () => Locked(store, () => Send(JObject.FromObject(store.State))));
+            app.MapPut("/_standin/latest_app_version", async (HttpContext c) =>
+            {
+                var version = JObject.Parse(await new StreamReader(c.Request.Body).ReadToEndAsync());
+                return Locked(store, () =>
+                {
+                    store.Seed["latest_app_version"] = version;
+                    return Results.Ok();
+                });
+            });
             return app;
         }
 

@@ -51,8 +51,8 @@ namespace Core.Utility.Properties
         const string KeyTestingBackupRealmPathV1ToV2 = "Core.Utility.AppProperties.KeyTestingBackupRealmPathV1ToV2";
 
         /// <summary>
-        /// Local has no migration or backup-path keys, so when Environment is Local the getters of
-        /// NeedDBMigrationV1ToV2 and BackupRealmPathV1ToV2 read the Production keys.
+        /// Local has no migration or backup-path keys, so when Environment is Local
+        /// NeedDBMigrationV1ToV2 and BackupRealmPathV1ToV2 read and write the Production keys.
         /// </summary>
         const string KeyLocalIsTermAndConditionAccepted = "Core.Utility.AppProperties.KeyLocalIsTermAndConditionAccepted";
         const string KeyLocalIsTutorialViewed = "Core.Utility.AppProperties.KeyLocalIsTutorialViewed";
@@ -357,6 +357,7 @@ namespace Core.Utility.Properties
                 switch (AppProperties.Instance().Environment)
                 {
                     case "Production":
+                    default:
                         LocalStorage.Save(KeyProductionNeedDBMigrationV1ToV2, value);
                         break;
                     case "Testing":
@@ -395,6 +396,7 @@ namespace Core.Utility.Properties
                 switch (AppProperties.Instance().Environment)
                 {
                     case "Production":
+                    default:
                         LocalStorage.Save(KeyProductionBackupRealmPathV1ToV2, value);
                         break;
                     case "Testing":

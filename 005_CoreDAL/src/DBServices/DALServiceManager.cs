@@ -282,14 +282,10 @@ namespace Core.DAL.DBServices
                 failureCountOnMigrationDBV1ToV2++;
             }
 
+            // On a failure the flag stays set, so the next start of the migration tries again.
             if (failureCountOnMigrationDBV1ToV2 == 0)
             {
-                Utility.Properties.AppProperties.Instance().NeedDBMigrationV1ToV2 = true;
-            }
-            else
-            {
-                await Task.Delay(TimeSpan.FromSeconds(10));
-                await MigrateDBV1ToV2();
+                Utility.Properties.AppProperties.Instance().NeedDBMigrationV1ToV2 = false;
             }
         }
 

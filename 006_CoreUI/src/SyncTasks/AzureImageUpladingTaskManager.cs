@@ -40,9 +40,7 @@ namespace Core.UI.SyncTasks
 
         public static async Task UploadAllImages(bool mockAzureStatus = true)
         {
-            if (
-                IsUploading &&
-                !await Reachability.IsServerReachableAndRunning())
+            if (!await Reachability.IsServerReachableAndRunning())
             {
                 return;
             }
@@ -139,9 +137,9 @@ namespace Core.UI.SyncTasks
 
                     if (uploaded)
                     {
-                        db.Delete(image);
-
                         db.CommitTransaction(); // Only upload success branch.
+
+                        db.Delete(image); // after the commit: it cannot join the open transaction
                     }
                     else
                     {

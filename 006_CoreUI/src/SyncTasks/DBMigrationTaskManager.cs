@@ -30,8 +30,6 @@ namespace Core.UI.SyncTasks
                     TaskDuringLoading = SyncCloudTaskManager.SyncProjects(true)
                 });
             });
-
-            AppProperties.Instance().NeedDBMigrationV1ToV2 = false;
         }
 
         public static bool CopyDataToCompany(IList<Project> projectsToTransfer, string companyUUID, object sender)
