@@ -94,7 +94,7 @@ namespace LanviNo.Tests
             Assert.True(HeadlessForms.Run(() => service.SyncDeviceInformationAsync()));
             var details = HeadlessForms.Run(() => service.PlatformApiService.RequestLatestAppVersion((int)GlobleValues.App));
 
-            Assert.Equal("2.0.0", details.AppVersion);
+            Assert.Equal("1.0.0", details.AppVersion);
             var update = Requests().Last(r => ((string)r["path"]).EndsWith("/device/update/"));
             Assert.Equal(device, (string)update["uid"]);
             Assert.Equal("gzip", (string)update["content_encoding"]);

@@ -30,15 +30,7 @@ namespace LanviNo.Tests
         static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
         const string Cloud = "http://127.0.0.1:8000/";
 
-        // Head.Start, after resetting the statics of these jobs that a restart loses.
-        static Application Start(string folder = null)
-        {
-            foreach (var (type, field) in new[] { (typeof(SyncCloudTaskManager), "_isInitialedPeriodicSync"), (typeof(SyncCloudTaskManager), "IsStartTimerForSyncExisting"), (typeof(SyncDeviceInfoTaskManager), "VersionChecked") })
-                type.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            foreach (var field in new[] { "_deviceRoot", "_smartRockRootFolder", "_smartRockImageFolder" })
-                typeof(FileManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            return Head.Start(null, folder);
-        }
+        static Application Start(string folder = null) => Head.Start(null, folder);
 
         // The user has seen the walkthrough, has no projects to transfer and has chosen a producer: the next start shows Main.
         static MainPage StartAtMain(string folder)
@@ -168,22 +160,23 @@ namespace LanviNo.Tests
         [Fact]
         public void ANewerVersionOnTheServerIsOfferedAndAForcedOneOpensTheStore()
         {
-            Start();
             var message = "UserDialogs.{0}: " + StringService.GetLocalizedString("all_appversion_greatermessage");
-            Assert.True(HeadlessForms.RunUntil(() => StandIn.Records.Any(r => r.StartsWith(string.Format(message, "Confirm"))), Wait));
-
-            void Latest(bool force) => new HttpClient().PutAsync(Cloud + "_standin/latest_app_version",
-                new StringContent(new JObject { ["app_version"] = "2.0.0", ["force_update"] = force }.ToString())).Result.EnsureSuccessStatusCode();
-            Latest(true);
+            void Latest(string version, bool force) => new HttpClient().PutAsync(Cloud + "_standin/latest_app_version",
+                new StringContent(new JObject { ["app_version"] = version, ["force_update"] = force }.ToString())).Result.EnsureSuccessStatusCode();
             try
             {
+                Latest("2.0.0", false);
+                Start();
+                Assert.True(HeadlessForms.RunUntil(() => StandIn.Records.Any(r => r.StartsWith(string.Format(message, "Confirm"))), Wait));
+
+                Latest("2.0.0", true);
                 Start();
                 Assert.True(HeadlessForms.RunUntil(() => StandIn.Records.Contains("open uri: https://play.google.com/store/apps/details?id=com.example.lanvino"), Wait));
                 Assert.Contains(StandIn.Records, r => r.StartsWith(string.Format(message, "Alert")));
             }
             finally
             {
-                Latest(false);
+                Latest("1.0.0", false);
             }
         }
     }

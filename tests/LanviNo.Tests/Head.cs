@@ -33,8 +33,9 @@ namespace LanviNo.Tests
             SetStatic(typeof(Core.BLE.GTBLEManager), "_instance", null);
             SetStatic(typeof(Core.UI.Utility.SelectedProducerManager), "_selectedProducer", null);
             SetStatic(typeof(Core.UI.Utility.SelectedProducerManager), "_selectedPlantUUIDList", null);
-            foreach (var folder in new[] { "_deviceRoot", "_smartRockRootFolder" }) SetStatic(typeof(Core.Utility.FileManager), folder, null);
+            foreach (var folder in new[] { "_deviceRoot", "_smartRockRootFolder", "_smartRockImageFolder" }) SetStatic(typeof(Core.Utility.FileManager), folder, null);
             foreach (var flag in typeof(Core.UI.SyncTasks.SyncCloudTaskManager).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)) flag.SetValue(null, Activator.CreateInstance(flag.FieldType));
+            SetStatic(typeof(Core.UI.SyncTasks.SyncDeviceInfoTaskManager), "VersionChecked", false);
             // The object database keeps open files in memory until every instance is closed.
             var realm = typeof(Realms.Realm);
             ((System.Collections.IDictionary)realm.Assembly.GetType("Realms.Store").GetField("Open", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
