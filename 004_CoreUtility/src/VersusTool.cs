@@ -1,6 +1,8 @@
 /*
  * Copies the primitive, enum and string property values of one object into the properties of the
- * same name on another (any setter, public or private, whose type takes the value).
+ * same name on another (any setter, public or private, whose type takes the value). DateTime
+ * properties are views of the stored timestamps (Sensor.LocalPouringTime) and are not copied: an
+ * unset one reads DateTime.MinValue, which does not convert back to 0.
  */
 namespace Core.Utility
 {
@@ -16,7 +18,7 @@ namespace Core.Utility
             foreach (var from in typeof(T1).GetProperties(Flags))
             {
                 var type = Nullable.GetUnderlyingType(from.PropertyType) ?? from.PropertyType;
-                if (!from.CanRead || from.GetIndexParameters().Length > 0 || !(type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime)))
+                if (!from.CanRead || from.GetIndexParameters().Length > 0 || !(type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)))
                 {
                     continue;
                 }

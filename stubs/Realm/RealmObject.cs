@@ -57,6 +57,7 @@ namespace Realms
                     throw new RealmInvalidObjectException("This object was deleted or its transaction rolled back.");
                 }
                 _row.Values[name] = value;
+                if (!_row.Store.Applying) _row.Store.Written.Add((_row, name));
             }
         }
 

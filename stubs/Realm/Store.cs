@@ -116,6 +116,8 @@ namespace Realms
         public bool Applying;
         public int Instances;
         public readonly List<Subscription> Subs = new List<Subscription>();
+        // Properties set in the open write transaction: as in Realm, a set counts as a change even to the same value.
+        public readonly HashSet<(Row Row, string Mapped)> Written = new HashSet<(Row, string)>();
         long _nextId = 1;
         readonly Dictionary<ClassInfo, List<Row>> _rows = new Dictionary<ClassInfo, List<Row>>();
         readonly SemaphoreSlim _writeLock = new SemaphoreSlim(1);
@@ -307,7 +309,7 @@ namespace Realms
                 foreach (var (row, vals) in snap)
                 {
                     if (!before.TryGetValue(row, out var old)) continue;
-                    var names = row.Class.Stored.Where((p, i) => !Same(old[i], vals[i])).Select(p => p.Name).ToList();
+                    var names = row.Class.Stored.Where((p, i) => !Same(old[i], vals[i]) || Written.Contains((row, p.Mapped))).Select(p => p.Name).ToList();
                     if (names.Count > 0)
                     {
                         changed.Add((row, names));
@@ -328,6 +330,7 @@ namespace Realms
                 }
                 Save(snap);
                 _committed = snap;
+                Written.Clear();
                 Writer = null;
             }
             _writeLock.Release();
@@ -375,6 +378,7 @@ namespace Realms
                     RowsOf(row.Class).Add(row);
                 }
                 Apply(_committed);
+                Written.Clear();
                 Writer = null;
             }
             _writeLock.Release();

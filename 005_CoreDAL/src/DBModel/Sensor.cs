@@ -420,7 +420,10 @@ namespace Core.DAL.DBModel
         public void ExecuteCalculation()
         {
             _indexPourtingAt = 0;
-            _minimumTemperature = _maximumTemperature = _minimumHumidity = _maximumHumidity = 0;
+            _minimumTemperature = _maximumTemperature = 0;
+            _minimumHumidity = _maximumHumidity = GlobleValues.App.Equals(AppType.CC) ? 0 : (float?)null;
+            _localMaturityData = new List<float>();
+            _localStrengthData = new List<float>();
 
             _pouringTimeAt = (this.PouringTimeAt / 60) * 60;
             _startTimeAt = (this.StartTimeAt / 60) * 60;
@@ -486,7 +489,7 @@ namespace Core.DAL.DBModel
                 }
                 else
                 {
-                    if (mix.T == null) return;
+                    if (mix.T == null || mix.Q == null) return;
 
                     Equation.CalculateMaturityDataEA(_localMaturityData, this.TemperaturesData, _indexPourtingAt, this.TResidu, _logInterval, (float)mix.Q, (float)mix.T);
                 }
@@ -762,6 +765,8 @@ namespace Core.DAL.DBModel
             VersusTool<Sensor, Sensor>.CopyPrimitiveFields(this,sensor);
 
             sensor.Image = this.Image;
+            sensor.Mix = this.Mix;
+            sensor.Threshold = this.Threshold;
             sensor.SetTemperatures(this.TemperaturesData);
             sensor.SetHumidities(this.HumiditiesData);
 

@@ -907,7 +907,8 @@ namespace Core.DAL.DBServices
                 {
                     foreach (var deviceWithSameMac in sensorsWithSameMac)
                     {
-                        if (deviceWithSameMac.CreatedAt < sensor.CreatedAt)
+                        // A new sensor gets its CreatedAt (now) only below, so compare with that.
+                        if (deviceWithSameMac.CreatedAt < (commit ? DateTimeTool.GetUTCDateTimeStampInSecond() : sensor.CreatedAt))
                         {
                             deviceWithSameMac.IsDeleted = true;
                         }
@@ -963,6 +964,9 @@ namespace Core.DAL.DBServices
             try
             {
                 VersusTool<Sensor, Sensor>.CopyPrimitiveFields(entity, dbEntity);
+                dbEntity.Mix = entity.Mix;
+                dbEntity.Threshold = entity.Threshold;
+                dbEntity.Image = entity.Image;
                 dbEntity.EditedAt = DateTimeTool.GetUTCDateTimeStampInSecond();
 
                 return CommitTransaction();

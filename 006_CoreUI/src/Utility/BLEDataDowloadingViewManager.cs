@@ -49,7 +49,7 @@ namespace Core.UI.Utility
 
             progressViewModel.CommandOffline = new Command(() =>
             {
-                MessagingCenter.Send(this, "message", new Message()
+                MessagingCenter.Send<object, Message>(this, "message", new Message()
                 {
                     Type = MessageType.dismissPopup,
                     ConfirmAction = () =>
@@ -65,7 +65,7 @@ namespace Core.UI.Utility
 
             progressViewModel.CommandCancel = new Command(() =>
             {
-                MessagingCenter.Send(this, "message", new Message()
+                MessagingCenter.Send<object, Message>(this, "message", new Message()
                 {
                     Type = MessageType.dismissPopup,
                     ConfirmAction = () =>
@@ -93,7 +93,7 @@ namespace Core.UI.Utility
             {
                 if (_progressDialog != null)
                 {
-                    MessagingCenter.Send(this, "message", new Message()
+                    MessagingCenter.Send<object, Message>(this, "message", new Message()
                     {
                         Type = MessageType.dismissPopup,
                         ConfirmAction = () =>
@@ -111,7 +111,7 @@ namespace Core.UI.Utility
             {
                 if (_progressDialog != null)
                 {
-                    MessagingCenter.Send(this, "message", new Message()
+                    MessagingCenter.Send<object, Message>(this, "message", new Message()
                     {
                         Type = MessageType.dismissPopup,
                         ConfirmAction = () =>

@@ -23,6 +23,7 @@ namespace Core.UI.Utility
                     smartDevice = new SmartRockDevice();
                     break;
                 case DeviceType.LanviNo:
+                default:
                     smartDevice = new LanviNoDevice();
                     break;
             }

@@ -871,7 +871,7 @@ namespace Core.UI.ViewModels
 				new Interval{Minutes=360, FriendlyName="6 hours"},
 				new Interval{Minutes=420, FriendlyName="7 hours"},
 				new Interval{Minutes=480, FriendlyName="8 hours"},
-				new Interval{Minutes=960, FriendlyName="12 hours"},
+				new Interval{Minutes=960, FriendlyName="16 hours"},
 				new Interval{Minutes=1440, FriendlyName="24 hours"}
             };
 

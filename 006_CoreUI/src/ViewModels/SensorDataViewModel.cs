@@ -925,7 +925,8 @@ namespace Core.UI.ViewModels
                 selectedDateTime = DateTime.Now;
             }
 
-            DateTime minimumDateTime = new DateTime();
+            // No start time: no lower bound (the date prompt takes a day off this minimum).
+            DateTime minimumDateTime = DateTime.MinValue.AddDays(1);
             if(_sensor.StartTimeAt != 0)
             {
                 minimumDateTime = (_sensor.LocalStartTime);
@@ -938,8 +939,6 @@ namespace Core.UI.ViewModels
                 MinimumDateTime = minimumDateTime,
                 ActionWithResultDateTime = (obj) =>
                 {
-                    if (obj.Equals(0)) return ;
-
                     if (obj < minimumDateTime)
                     {
                         SetPouringTime();
@@ -958,7 +957,6 @@ namespace Core.UI.ViewModels
                     {
                         if (UISingleton().Update(_sensor, false))
                         {
-                            UISingleton().Update(_sensor, false);
                             _sensor.LocalPouringTime = selectedDateTime;
                             _sensor.EditedAt = GetUTCDateTimeStampInSecond();
                             if (UISingleton().CommitTransaction())

@@ -234,7 +234,7 @@ namespace Core.UI.ViewModels
                                     if (sensor.HasData)
                                     {
                                         ServiceLocator.GetService<INavigationService>().NavigateAsync("SensorData",
-                                        sensor);
+                                        sensor, null);
                                     }
                                     else
                                     {

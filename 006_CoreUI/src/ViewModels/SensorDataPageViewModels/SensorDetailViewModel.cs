@@ -342,7 +342,7 @@ namespace Core.UI.ViewModels.SensorDataPageViewModels
                 {
                     if (_sensor.LogInterval > 60)
                     {
-                        return StringService.GetLocalizedString("csvandpdf_logging_interval") + " " + (_sensor.LogInterval / 60) + " hours";
+                        return StringService.GetLocalizedString("csvandpdf_logging_interval") + " " + (_sensor.LogInterval / 60.0) + " hours";
                     }
                     if(_sensor.LogInterval == 1)
                         return StringService.GetLocalizedString("csvandpdf_logging_interval") + " " + _sensor.LogInterval + " minute";

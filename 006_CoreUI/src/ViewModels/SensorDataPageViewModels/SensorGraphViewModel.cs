@@ -261,7 +261,7 @@ namespace Core.UI.ViewModels.SensorDataPageViewModels
 
                 if (_sensor.MinutesPassedAtPourting != 999999 && (_sensor.MinutesPassedAtPourting % (int)interval) != 0)
                 {
-                    if (IndexPourtingAt != null && (IndexPourtingAt < DataPointsMain.Count - 2 || IndexPourtingAt == 0))
+                    if (IndexPourtingAt != null && (IndexPourtingAt < dataPointsMain.Count - 2 || IndexPourtingAt == 0))
                     {
                         dataPointsMain.Insert((int)IndexPourtingAt + 1, new ChartDataModel
                         {
@@ -316,9 +316,13 @@ namespace Core.UI.ViewModels.SensorDataPageViewModels
                 ThresholdUpperValueMain = threshold?.LocalTempLimitUpper;
                 ThresholdLowerValueMain = threshold?.LocalTempLimitLower;
             }
-            else if (this.ChartType == ChartType.Strength || this.ChartType == ChartType.Humidity)
+            else if (this.ChartType == ChartType.Strength)
             {
-                ThresholdLowerValueMain = threshold?.StrengthLimit;
+                ThresholdLowerValueMain = threshold?.LocalStrengthLimit;
+            }
+            else if (this.ChartType == ChartType.Humidity)
+            {
+                ThresholdLowerValueMain = threshold?.HumidityLimitLower;
             }
 
             OnPropertyChanged("IsVisibleHorizontalStripLineLowerMain");

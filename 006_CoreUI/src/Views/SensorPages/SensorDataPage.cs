@@ -45,13 +45,7 @@ namespace Core.UI.Views.SensorPages
 
             if (_sensor != null)
             {
-                try
-                {
-                    _viewModel = new SensorDataViewModel(_sensor, this, device);
-                }
-                catch (Exception)
-                {
-                }
+                _viewModel = new SensorDataViewModel(_sensor, this, device);
                 detailViewModel = new SensorDetailViewModel(_sensor);
 
                 this.BindingContext = _viewModel;
