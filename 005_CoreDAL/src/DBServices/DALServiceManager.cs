@@ -903,7 +903,8 @@ namespace Core.DAL.DBServices
                 {
                     foreach (var deviceWithSameMac in sensorsWithSameMac)
                     {
-                        if (deviceWithSameMac.CreatedAt < sensor.CreatedAt)
+                        // A new sensor gets its CreatedAt (now) only below, so compare with that.
+                        if (deviceWithSameMac.CreatedAt < (commit ? DateTimeTool.GetUTCDateTimeStampInSecond() : sensor.CreatedAt))
                         {
                             deviceWithSameMac.IsDeleted = true;
                         }
