@@ -20,7 +20,10 @@ namespace LanviNo.Tests
         {
             StandIn.Reset();
             ResetProcessState();
-            return Program.Start(new HeadOptions { DataFolder = dataFolder ?? NewDataFolder(), AppClass = appClass, Environment = "Local", ServerAddress = "127.0.0.1" });
+            var app = Program.Start(new HeadOptions { DataFolder = dataFolder ?? NewDataFolder(), AppClass = appClass, Environment = "Local", ServerAddress = "127.0.0.1" });
+            // Set by a static initializer in a new process: the download manager's BLE manager of this start.
+            SetStatic(typeof(Core.UI.SyncTasks.BLEDataDowloadingTaskManager), "gtBLEManagerInstance", Core.BLE.GTBLEManager.Instance());
+            return app;
         }
 
         /// <summary>The static state a real restart would lose.</summary>

@@ -67,8 +67,6 @@ namespace LanviNo.Tests
             Head.Start(null, folder);
             dal = DALServiceManager.UISingleton();
             radio = (SimulatedBle)ServiceLocator.GetService<IBLEServiceManager>();
-            // The download task manager keeps the GTBLEManager of the process's first start in a static field.
-            typeof(BLEDataDowloadingTaskManager).GetField("gtBLEManagerInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, GTBLEManager.Instance());
             OnScreen<ActiveProjectsPage>();
             return dal.GetSectionByUUID(section.UUID);
         }
