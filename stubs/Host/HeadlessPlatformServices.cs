@@ -1,5 +1,6 @@
 // Stands in for Xamarin.Forms.Platform.Android's platform services (what Forms.Init installs): the main-thread queue,
-// Device.StartTimer on a virtual clock, named font sizes, hashes, Device.Info, system resources and the animation ticker.
+// Device.StartTimer on a virtual clock, named font sizes, hashes, Device.Info, system resources, the animation ticker and an
+// isolated storage folder.
 namespace StandIns.Host
 {
     using System;
@@ -127,10 +128,31 @@ namespace StandIns.Host
 
         public Color GetNamedColor(string name) => Color.Default;
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException("no network here");
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage here");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStore(Path.Combine(StandIn.DataFolder, "isolated"));
         public void OpenUriAction(Uri uri) => StandIn.Record("open uri: " + uri);
         public void QuitApplication() => StandIn.Record("quit application");
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));
+    }
+
+    // The app's isolated storage (UriImageSource keeps its image cache there): a folder.
+    class FolderStore : IIsolatedStorageFile
+    {
+        readonly string root;
+
+        public FolderStore(string root) => this.root = root;
+
+        string Full(string path) => Path.Combine(root, path);
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Full(path)));
+            return Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+        }
     }
 
     // Animations finish at once (SystemEnabled false) unless HeadlessForms.InstantAnimations is false: then they step

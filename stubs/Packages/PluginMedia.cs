@@ -37,9 +37,10 @@ namespace Plugin.Media.Abstractions
 
         public string Path { get; }
 
+        // Read into memory: the callers leave the stream open, and the next photo overwrites the same file.
         public Stream GetStream()
         {
-            return File.OpenRead(Path);
+            return new MemoryStream(File.ReadAllBytes(Path));
         }
 
         public Stream GetStreamWithImageRotatedForExternalStorage()

@@ -749,6 +749,7 @@ namespace Core.DAL.DBServices
             {
                 Logger.Debug(e);
                 CancelTransaction();
+                return false;
             }
             return true;
         }
@@ -760,6 +761,7 @@ namespace Core.DAL.DBServices
             try
             {
                 VersusTool<Section, Section>.CopyPrimitiveFields(entity, dbEntity);
+                dbEntity.Image = entity.Image;
                 dbEntity.EditedAt = DateTimeTool.GetUTCDateTimeStampInSecond();
 
                 return CommitTransaction();

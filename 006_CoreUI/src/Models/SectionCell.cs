@@ -18,7 +18,7 @@ namespace Core.UI.Models
         {
             base.SetValues();
             Subtitle = DBEntity.LastUpdateString;
-            if (!DBEntity.Project.IsDemo && !DBEntity.IsRead)
+            if (DBEntity.Project?.IsDemo != true && !DBEntity.IsRead)
             {
                 LeftImage = ResourceManager.GetIconOfSectionNotify();
             }

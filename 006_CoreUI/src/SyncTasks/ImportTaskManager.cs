@@ -46,6 +46,7 @@ namespace Core.UI.SyncTasks
                 switch (AppProperties.Instance().Environment)
                 {
                     case "Production":
+                    default:
                         LocalStorage.Save(KeyProductionDemoDataImported, value);
                         break;
 
@@ -72,8 +73,8 @@ namespace Core.UI.SyncTasks
                 return dalService.CommitTransaction();
             }
             
-            return (bool)await TaskManager.StartNetworkBackgroundTask(async token => 
-                token == null ? await CloudServiceManager.Current.SyncWithProjectUUIDAsync(projectUUID) : await CloudServiceManager.Current.SyncWithProjectUUIDAsync(projectUUID, null, token.Value), "Importing", 45);
+            return await TaskManager.StartNetworkBackgroundTask(async token => 
+                token == null ? await CloudServiceManager.Current.SyncWithProjectUUIDAsync(projectUUID) : await CloudServiceManager.Current.SyncWithProjectUUIDAsync(projectUUID, null, token.Value), "Importing", 45) is true;
         }
 
         public static async Task<bool> ImportMix(string mixUUID)
@@ -87,7 +88,7 @@ namespace Core.UI.SyncTasks
                 return dalService.CommitTransaction();
             }
 
-            return (bool) await TaskManager.StartNetworkBackgroundTask(async token =>
+            return await TaskManager.StartNetworkBackgroundTask(async token =>
             {
                 var result = token == null
                     ? await CloudServiceManager.Current.SyncWithMixUUIDAsync(mixUUID)
@@ -97,7 +98,7 @@ namespace Core.UI.SyncTasks
                     return true;
                 }
                 return false;
-            }, "Importing", 45);
+            }, "Importing", 45) is true;
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Core.UI.SyncTasks
             var url = PropertyGenerator.GetShareURL(projectUUID) + "&is_valid";
             var response = (object) await TaskManager.StartNetworkBackgroundTask(
                 async token => await HttpServiceManager.GetStringAsync(url, token.Value), 
-                StringService.GetLocalizedString("all_validation"));
+                StringService.GetLocalizedString("all_validation"), 15);
 
             if (response != null && response is IException)
             {
@@ -39,7 +39,7 @@ namespace Core.UI.SyncTasks
         {
             var response = (object) await TaskManager.StartNetworkBackgroundTask(
                 async token => await HttpServiceManager.GetStringAsync(PropertyGenerator.GetShareMixURL(mixUUID) + "&is_valid", token.Value), 
-                StringService.GetLocalizedString("all_validation"));
+                StringService.GetLocalizedString("all_validation"), 15);
 
             if (response != null && response is IException)
             {

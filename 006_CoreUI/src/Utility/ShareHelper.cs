@@ -26,6 +26,7 @@ namespace Core.UI.Utility
             if (account == null || !account.ShareGranted)
             {
                 Dialog.ShowErrorShort(StringService.GetLocalizedString("loggedin_import_fail"));
+                GlobleValues.ImportUri = null;
                 return;
             }
             else

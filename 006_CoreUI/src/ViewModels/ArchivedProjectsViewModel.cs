@@ -206,6 +206,7 @@ namespace Core.UI.ViewModels
         /// </summary>
         public void DoSearchCommand()
         {
+            IsSearchEmptyList = false;
             if (string.IsNullOrWhiteSpace(SearchText))
             {
                 if (_originalProjectCellsForFilter != null)
