@@ -745,6 +745,7 @@ namespace Core.DAL.DBServices
             {
                 Logger.Debug(e);
                 CancelTransaction();
+                return false;
             }
             return true;
         }
@@ -756,6 +757,7 @@ namespace Core.DAL.DBServices
             try
             {
                 VersusTool<Section, Section>.CopyPrimitiveFields(entity, dbEntity);
+                dbEntity.Image = entity.Image;
                 dbEntity.EditedAt = DateTimeTool.GetUTCDateTimeStampInSecond();
 
                 return CommitTransaction();
