@@ -16,11 +16,11 @@ namespace LanviNo.Tests
         public static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "lanvino-test-" + Guid.NewGuid().ToString("N"));
 
         /// <summary>Starts the app as a new process would, in the Local environment against the stand-in servers.</summary>
-        public static Application Start(string appClass = null, string dataFolder = null)
+        public static Application Start(string appClass = null, string dataFolder = null, string link = null)
         {
             StandIn.Reset();
             ResetProcessState();
-            var app = Program.Start(new HeadOptions { DataFolder = dataFolder ?? NewDataFolder(), AppClass = appClass, Environment = "Local", ServerAddress = "127.0.0.1" });
+            var app = Program.Start(new HeadOptions { DataFolder = dataFolder ?? NewDataFolder(), AppClass = appClass, Environment = "Local", ServerAddress = "127.0.0.1", Link = link });
             // Set by a static initializer in a new process: the download manager's BLE manager of this start.
             SetStatic(typeof(Core.UI.SyncTasks.BLEDataDowloadingTaskManager), "gtBLEManagerInstance", Core.BLE.GTBLEManager.Instance());
             return app;

@@ -49,12 +49,10 @@ namespace LanviNo.Tests
             return folder;
         }
 
-        // Head.Start with the head's link option, on the projects list.
+        // Head.Start (with the head's link option), on the projects list.
         static ActiveProjectsViewModel StartMain(string folder = null, bool login = false, string link = null)
         {
-            StandIn.Reset();
-            typeof(Head).GetMethod("ResetProcessState", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            Program.Start(new HeadOptions { DataFolder = folder ?? Setup(login), Environment = "Local", ServerAddress = "127.0.0.1", Link = link });
+            Head.Start(null, folder ?? Setup(login), link);
             return (ActiveProjectsViewModel)Shown<ActiveProjectsPage>().BindingContext;
         }
 
