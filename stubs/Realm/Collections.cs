@@ -1,7 +1,7 @@
 // Stands in for the unserved Realm .NET package: live query results (All<T>, backlinks) and lists, run as LINQ to
 // objects over a snapshot of the Store taken at each enumeration, and their change notifications. Notifications are
-// delivered synchronously on the committing thread, after the commit; the first callback (changes == null) is
-// delivered inside SubscribeForNotifications.
+// delivered after the commit, synchronously on the committing thread or, for a subscriber on another thread that has a
+// SynchronizationContext, through it; the first callback (changes == null) is delivered inside SubscribeForNotifications.
 namespace Realms
 {
     using System;
@@ -55,6 +55,7 @@ namespace Realms
         readonly Store _store;
         readonly Func<List<object>> _items;
         readonly Action<ChangeSet> _fire;
+        readonly System.Threading.SynchronizationContext _context = System.Threading.SynchronizationContext.Current;
         List<object> _last;
 
         public Subscription(Store store, Func<List<object>> items, Action<ChangeSet> fire)
@@ -68,6 +69,12 @@ namespace Realms
 
         public void Check(HashSet<Row> modified)
         {
+            // Like Realm, a commit on another thread reaches the subscriber on its own thread (the main thread's queue).
+            if (_context != null && System.Threading.SynchronizationContext.Current != _context)
+            {
+                _context.Post(_ => { lock (_store) if (!_store.Subs.Contains(this)) return; Check(modified); }, null);
+                return;
+            }
             lock (this)
             {
                 var now = _items();
@@ -196,7 +203,8 @@ namespace Realms
         public IEnumerator<T> GetEnumerator()
         {
             if (_source != null) return _source().Cast<T>().GetEnumerator();
-            return Linq.CreateQuery<T>(QueryRewriter.Prepare(Expression)).GetEnumerator();
+            // Evaluated whole under the store's lock: a write on another thread must not delete rows the query is reading.
+            lock (Store) return Linq.CreateQuery<T>(QueryRewriter.Prepare(Expression)).ToList().GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -227,7 +235,7 @@ namespace Realms
                     }
                 }
             }
-            return Linq.Execute(QueryRewriter.Prepare(expression));
+            lock (Store) return Linq.Execute(QueryRewriter.Prepare(expression));
         }
     }
 

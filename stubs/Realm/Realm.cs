@@ -28,9 +28,11 @@ namespace Realms
             config = config ?? RealmConfiguration.DefaultConfiguration;
             var path = config.DatabasePath;
             _cache = _cache ?? new Dictionary<string, Realm>();
-            if (_cache.TryGetValue(path, out var realm) && !realm.IsClosed) return realm;
+            Realm realm;
             lock (Store.Open)
             {
+                // An instance another thread cached before a restart (the head forgets the open stores) is not reused.
+                if (_cache.TryGetValue(path, out realm) && !realm.IsClosed && Store.Open.TryGetValue(path, out var current) && current == realm.Store) return realm;
                 var opened = Store.Open.TryGetValue(path, out var store);
                 realm = new Realm(config, store ?? new Store(path), null);
                 if (!opened)

@@ -32,7 +32,10 @@ namespace Core.UI.SyncTasks
                     }
                     case AppType.LanviNo:
                     {
-                        account = null;
+                        if (loginInput != null || account.LanviNoLoggedIn)
+                        {
+                            account = await service.LanviNoLoginAsync(loginInput);
+                        }
                         break;
                     }
                 }

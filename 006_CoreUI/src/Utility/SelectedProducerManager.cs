@@ -48,7 +48,7 @@ namespace Core.UI.Utility
                 var plantUUIDList = LocalStorage.GetString(KeySelectedPlantUUIDList);
                 if (string.IsNullOrEmpty(plantUUIDList))
                 {
-                    return null;
+                    return new HashSet<string>();
                 }
                 else
                 {
@@ -94,7 +94,10 @@ namespace Core.UI.Utility
                 }
 
                 _selectedProducer = new DALServiceManager().GetProducerByUUID(SelectedProducerUUID);
-                _selectedProducer.PropertyChanged += OnProducerPropertyChanged;
+                if (_selectedProducer != null)
+                {
+                    _selectedProducer.PropertyChanged += OnProducerPropertyChanged;
+                }
                 return _selectedProducer;
             }
 

@@ -192,8 +192,6 @@ namespace Core.UI.ViewModels
 
         private void Migrate()
         {
-            MigrationPage migrationPage = new MigrationPage();
-
             ServiceLocator.GetService<Core.Utility.Services.INavigationService>().NavigateModalAsync("Migration");
         }
 

@@ -157,6 +157,9 @@ namespace Core.UI.ViewModels
 
 		public void SetItems(List<TCell> itemsParameter)
 		{
+			// Cells of rows removed from the database (the company's projects at logout) cannot be read any more.
+			if (AllItems.Any(cell => cell.DBEntity is Realms.RealmObject entity && !entity.IsValid))
+				AllItems = new ObservableCollection<TCell>(AllItems.Where(cell => !(cell.DBEntity is Realms.RealmObject entity) || entity.IsValid));
 			if (itemsParameter == null || itemsParameter.Any () == false) {
 				AllItems.Clear ();
 				IsListVisible = false;

@@ -10,7 +10,7 @@ namespace Core.UI.ViewModels
         public SplashPageViewModel()
         {
             SplashScreenIcon = ResourceManager.GetSplashScreenIcon();
-            SplashScreenText = StringService.GetLocalizedString("all_app_name_smartrock");
+            SplashScreenText = StringService.GetLocalizedString(GlobleValues.App == AppType.LanviNo ? "all_app_name_lanvino" : "all_app_name_smartrock");
         }
 
         ImageSource _splashScreenIcon;
