@@ -32,7 +32,18 @@ namespace Core.DAL.APICloudServices
 
         private static CloudServiceManager _current;
 
-        public static CloudServiceManager Current => _current ?? (_current = new CloudServiceManager(AccountType.Current));
+        public static CloudServiceManager Current
+        {
+            get
+            {
+                if (_current == null)
+                {
+                    _current = new CloudServiceManager(AccountType.Current);
+                    _current.UpdateHttpClientServices();
+                }
+                return _current;
+            }
+        }
 
         private readonly AccountType _accountType;
 

@@ -98,6 +98,11 @@ namespace LanviNo.Headless
             SingletonLocator.RegisterObjectAsSingleton<IReceiverManager>(new ReceiverManager());
             ServiceLocator.RegisterService<IAppInfo>(new AppInfo());
             ServiceLocator.RegisterService<ILocalStorage>(new FileLocalStorage(dataFolder));
+            // The maintenance menu of the About page writes these; they are the stored settings the app starts with.
+            if (options.ServerAddress != null)
+                AppProperties.Instance().LocalApiBaseUrl = options.ServerAddress;
+            if (options.Environment != null)
+                AppProperties.Instance().Environment = options.Environment;
             ServiceLocator.RegisterService<ICloudAuthenticationServiceManager>(CloudServiceManager.Current);
             ServiceLocator.RegisterService<IDeviceInformation>(new DeviceInformation());
             Localize.Init();
@@ -109,12 +114,6 @@ namespace LanviNo.Headless
             ImageManipulator.FuncResizeImage = images.ResizeImage;
             ImageManipulator.FuncConvertPngToJpeg = images.ConvertPngToJpeg;
             Encryptor.FuncMD5Encrypt = new EncryptionDelegator().MD5Encrypt;
-
-            // The maintenance menu of the About page writes these.
-            if (options.ServerAddress != null)
-                AppProperties.Instance().LocalApiBaseUrl = options.ServerAddress;
-            if (options.Environment != null)
-                AppProperties.Instance().Environment = options.Environment;
 
             var app = (Application)Activator.CreateInstance(FindType(options.AppClass ?? "Core.UI.App"));
             HeadlessForms.Start(app);
