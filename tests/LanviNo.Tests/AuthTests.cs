@@ -31,11 +31,6 @@ namespace LanviNo.Tests
             return HeadlessForms.Run(() => service.LanviNoLoginAsync(new Account(AccountType.Cloudbased) { UserName = user, Password = password }));
         }
 
-        static JArray Requests()
-        {
-            return JArray.Parse(new HttpClient().GetStringAsync("http://127.0.0.1:8000/_standin/requests").Result);
-        }
-
         [Fact]
         public void LoginSavesTheCompanyUserAndPermissions()
         {
@@ -95,7 +90,7 @@ namespace LanviNo.Tests
             var details = HeadlessForms.Run(() => service.PlatformApiService.RequestLatestAppVersion((int)GlobleValues.App));
 
             Assert.Equal("1.0.0", details.AppVersion);
-            var update = Requests().Last(r => ((string)r["path"]).EndsWith("/device/update/"));
+            var update = CloudStandIn.Requests().Last(r => ((string)r["path"]).EndsWith("/device/update/"));
             Assert.Equal(device, (string)update["uid"]);
             Assert.Equal("gzip", (string)update["content_encoding"]);
             Assert.Equal(device, (string)JObject.Parse((string)update["body"])["device_uuid"]);

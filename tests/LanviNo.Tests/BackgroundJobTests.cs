@@ -48,9 +48,8 @@ namespace LanviNo.Tests
         static void Login() => HeadlessForms.Run(() => ServiceLocator.GetService<ICloudAuthenticationServiceManager>()
             .LanviNoLoginAsync(new Account(AccountType.Cloudbased) { UserName = AuthTests.User, Password = AuthTests.Password }));
 
-        static JObject Server() => JObject.Parse(new HttpClient().GetStringAsync(Cloud + "_standin/state").Result);
 
-        static bool OnServer(Project project) => (string)Server()["Projects"][project.UUID]?["Json"]?["name"] == project.Name;
+        static bool OnServer(Project project) => (string)CloudStandIn.State()["Projects"][project.UUID]?["Json"]?["name"] == project.Name;
 
         [Fact]
         public void ProjectsSyncPeriodicallyOnPullToRefreshAndAfterLogin()
@@ -150,11 +149,11 @@ namespace LanviNo.Tests
             var device = ServiceLocator.GetService<IDeviceInformation>().DeviceUUID;
             Login();
             HeadlessForms.Run(() => SyncDeviceInfoTaskManager.SyncDeviceInformation());
-            Assert.Equal(AuthTests.User, (string)Server()["Devices"][device]["username"]);
+            Assert.Equal(AuthTests.User, (string)CloudStandIn.State()["Devices"][device]["username"]);
 
             var master = (MasterPageViewModel)StartAtMain(folder).Flyout.BindingContext;
             master.LogoutCommand.Execute(null);
-            Assert.True(HeadlessForms.RunUntil(() => Server()["Devices"][device]["username"].Type == JTokenType.Null, Wait));
+            Assert.True(HeadlessForms.RunUntil(() => CloudStandIn.State()["Devices"][device]["username"].Type == JTokenType.Null, Wait));
         }
 
         [Fact]

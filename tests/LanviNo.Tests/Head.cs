@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Net.Http;
 using System.Reflection;
 using LanviNo.Headless;
+using Newtonsoft.Json.Linq;
 using StandIns;
 using Xamarin.Forms;
 using Xunit;
@@ -49,5 +51,22 @@ namespace LanviNo.Tests
         {
             type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
         }
+
+        /// <summary>Pumps the main loop until a page of type T is on screen, and returns it.</summary>
+        public static T Shown<T>() where T : Page
+        {
+            Assert.True(StandIns.Host.HeadlessForms.RunUntil(() => StandIns.Host.HeadlessForms.VisiblePage is T, TimeSpan.FromSeconds(10)), typeof(T).Name + " not shown but " + StandIns.Host.HeadlessForms.VisiblePage);
+            return (T)StandIns.Host.HeadlessForms.VisiblePage;
+        }
+    }
+
+    /// <summary>What the cloud stand-in received and stores (its debug endpoints).</summary>
+    public static class CloudStandIn
+    {
+        const string Address = "http://127.0.0.1:8000/_standin/";
+
+        public static JArray Requests() => JArray.Parse(new HttpClient().GetStringAsync(Address + "requests").Result);
+
+        public static JObject State() => JObject.Parse(new HttpClient().GetStringAsync(Address + "state").Result);
     }
 }

@@ -53,13 +53,7 @@ namespace LanviNo.Tests
         static ActiveProjectsViewModel StartMain(string folder = null, bool login = false, string link = null)
         {
             Head.Start(null, folder ?? Setup(login), link);
-            return (ActiveProjectsViewModel)Shown<ActiveProjectsPage>().BindingContext;
-        }
-
-        static T Shown<T>() where T : Page
-        {
-            Assert.True(HeadlessForms.RunUntil(() => HeadlessForms.VisiblePage is T, Wait), typeof(T).Name + " not shown but " + HeadlessForms.VisiblePage);
-            return (T)HeadlessForms.VisiblePage;
+            return (ActiveProjectsViewModel)Head.Shown<ActiveProjectsPage>().BindingContext;
         }
 
         static void Back() => ServiceLocator.GetService<INavigationService>().GoBack();
@@ -86,8 +80,7 @@ namespace LanviNo.Tests
 
         static JObject ServerProject(string uuid)
         {
-            var state = JObject.Parse(new HttpClient().GetStringAsync("http://127.0.0.1:8000/_standin/state").Result);
-            return (JObject)state["Projects"][uuid]?["Json"];
+            return (JObject)CloudStandIn.State()["Projects"][uuid]?["Json"];
         }
 
         static bool OnServer(string uuid, Func<JObject, bool> condition)
@@ -134,25 +127,25 @@ namespace LanviNo.Tests
         {
             var list = StartMain(login: true);
             list.BottomButtonCommand.Execute(null);
-            var form = Shown<NewProjectPage>().ViewModel;
+            var form = Head.Shown<NewProjectPage>().ViewModel;
             Assert.False(form.BottomButtonCommand.CanExecute(null));
             form.Name = "Bridge";
             form.BottomButtonCommand.Execute(null);
 
-            Assert.StartsWith("Bridge", Shown<SectionsPage>().Title);
+            Assert.StartsWith("Bridge", Head.Shown<SectionsPage>().Title);
             var project = Dal.GetProjectByUUID(form.Entity.UUID);
             Assert.Equal((Account.Current.CompanyUUID, Account.Current.UUID, null), (project.CompanyUUID, project.PlatformUserUUIDs, project.LocationAddress));
 
             Back();
-            Shown<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             StandIn.Answer("Edit");
             list.OnRightImageTapped(Cell(list, project));
-            form = Shown<NewProjectPage>().ViewModel;
+            form = Head.Shown<NewProjectPage>().ViewModel;
             form.Address = "1 Main St";
             NextSecond(project.EditedAt);
             form.BottomButtonCommand.Execute(null);
 
-            Shown<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             Assert.Equal("1 Main St", project.LocationAddress);
             // The sync an edit asks for waits for the one the creation started (5 s).
             HeadlessForms.AdvanceTime(TimeSpan.FromSeconds(5));
@@ -195,15 +188,15 @@ namespace LanviNo.Tests
             Assert.True(shed.IsArchived);
 
             Menu("Archived projects");
-            var archived = (ArchivedProjectsViewModel)Shown<ArchivedProjectsPage>().BindingContext;
+            var archived = (ArchivedProjectsViewModel)Head.Shown<ArchivedProjectsPage>().BindingContext;
             Assert.Equal(new[] { "Shed" }, archived.AllItems.Select(c => c.Title));
             archived.SelectedItem = archived.AllItems.Single();
-            var sections = (SectionsViewModel)Shown<SectionsPage>().BindingContext;
+            var sections = (SectionsViewModel)Head.Shown<SectionsPage>().BindingContext;
             Assert.False(sections.BottomButtonCommand.CanExecute(null));
             Assert.False(sections.AllItems.Single().IsVisible);
 
             Back();
-            Shown<ArchivedProjectsPage>();
+            Head.Shown<ArchivedProjectsPage>();
             StandIn.Answer("Restore");
             archived.OnRightImageTapped(archived.AllItems.Single());
             Assert.True(HeadlessForms.RunUntil(() => archived.AllItems.Count == 0, Wait));
@@ -226,17 +219,17 @@ namespace LanviNo.Tests
             NextSecond(sensor.EditedAt);
 
             list.SelectedItem = Cell(list, project);
-            var sections = (SectionsViewModel)Shown<SectionsPage>().BindingContext;
+            var sections = (SectionsViewModel)Head.Shown<SectionsPage>().BindingContext;
             sections.SelectedItem = sections.AllItems.Single();
-            var sensors = Shown<SensorsPage>().ViewModel;
+            var sensors = Head.Shown<SensorsPage>().ViewModel;
             Confirmed(sensors, sensors.AllItems.Single(), "Delete");
             Assert.True(HeadlessForms.RunUntil(() => sensors.AllItems.Count == 0, Wait));
             Back();
-            Shown<SectionsPage>();
+            Head.Shown<SectionsPage>();
             Confirmed(sections, sections.AllItems.Single(), "Delete");
             Assert.True(HeadlessForms.RunUntil(() => sections.AllItems.Count == 0, Wait));
             Back();
-            Shown<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             Confirmed(list, Cell(list, project), "Delete");
             Assert.True(HeadlessForms.RunUntil(() => Cell(list, project) == null, Wait));
 
@@ -254,7 +247,7 @@ namespace LanviNo.Tests
             Dal.Add(new Project { Name = name });
             Assert.True(Shows(list, name));
             list.SelectedItem = list.AllItems.Single(c => c.Title == name);
-            return (SectionsViewModel)Shown<SectionsPage>().BindingContext;
+            return (SectionsViewModel)Head.Shown<SectionsPage>().BindingContext;
         }
 
         [Fact]
@@ -264,7 +257,7 @@ namespace LanviNo.Tests
             var sections = OpenProject(list, "Bridge");
 
             sections.BottomButtonCommand.Execute(null);
-            var form = Shown<NewSectionPage>().ViewModel;
+            var form = Head.Shown<NewSectionPage>().ViewModel;
             form.Name = "Deck";
             form.OpenOptionalSettings.Execute(null);
             form.Comment = "north";
@@ -273,17 +266,17 @@ namespace LanviNo.Tests
             Assert.True(HeadlessForms.RunUntil(() => form.PickedImageBytes != null, Wait));
             form.BottomButtonCommand.Execute(null);
 
-            Shown<SensorsPage>();
+            Head.Shown<SensorsPage>();
             var section = sections.AllItems.Single().DBEntity;
             Assert.Equal(("Deck", "north"), (section.Name, section.Comment));
             Assert.True(HeadlessForms.RunUntil(() => !string.IsNullOrEmpty(section.ImageLink) && section.Image == null, Wait));
             Assert.True(Uploaded(section.ImageLink));
 
             Back();
-            Shown<SectionsPage>();
+            Head.Shown<SectionsPage>();
             StandIn.Answer("Edit");
             sections.OnRightImageTapped(sections.AllItems.Single());
-            form = Shown<NewSectionPage>().ViewModel;
+            form = Head.Shown<NewSectionPage>().ViewModel;
             form.Comment = "south";
             var firstPhoto = section.ImageLink;
             NextSecond(DateTimeTool.GetUTCDateTimeStampInSecond());
@@ -292,7 +285,7 @@ namespace LanviNo.Tests
             Assert.True(HeadlessForms.RunUntil(() => form.PickedImageBytes != null, Wait));
             form.BottomButtonCommand.Execute(null);
 
-            Shown<SectionsPage>();
+            Head.Shown<SectionsPage>();
             Assert.Equal("south", section.Comment);
             Assert.True(HeadlessForms.RunUntil(() => section.ImageLink != firstPhoto && section.Image == null, Wait));
             Assert.True(Uploaded(section.ImageLink));

@@ -67,14 +67,8 @@ namespace LanviNo.Tests
             Head.Start(null, folder);
             dal = DALServiceManager.UISingleton();
             radio = (SimulatedBle)ServiceLocator.GetService<IBLEServiceManager>();
-            OnScreen<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             return dal.GetSectionByUUID(section.UUID);
-        }
-
-        static T OnScreen<T>() where T : Page
-        {
-            Assert.True(HeadlessForms.RunUntil(() => HeadlessForms.VisiblePage is T, Wait));
-            return (T)HeadlessForms.VisiblePage;
         }
 
         static bool RunUntil(Func<bool> condition, bool radio = false) => HeadlessForms.RunUntil(condition, radio ? RadioWait : Wait, radio);
@@ -82,27 +76,27 @@ namespace LanviNo.Tests
         /// <summary>From the projects list: the project, then the section, as a user taps them.</summary>
         static SensorsViewModel OpenSensors(Section section)
         {
-            var projects = (ActiveProjectsViewModel)OnScreen<ActiveProjectsPage>().BindingContext;
+            var projects = (ActiveProjectsViewModel)Head.Shown<ActiveProjectsPage>().BindingContext;
             projects.SelectedItem = projects.AllItems.Single(c => c.DBEntity.UUID == section.Project.UUID);
-            var sections = (SectionsViewModel)OnScreen<SectionsPage>().BindingContext;
+            var sections = (SectionsViewModel)Head.Shown<SectionsPage>().BindingContext;
             sections.SelectedItem = sections.AllItems.Single(c => c.DBEntity.UUID == section.UUID);
-            return OnScreen<SensorsPage>().ViewModel;
+            return Head.Shown<SensorsPage>().ViewModel;
         }
 
         /// <summary>The "add sensor" button of the section's sensors, then the scanned sensor once it is listed.</summary>
         static NewSensorViewModel TagForm(SensorsViewModel sensors, SimulatedSensor sensor)
         {
             sensors.BottomButtonCommand.Execute(null);
-            var scan = OnScreen<SensorsScanningPage>().ViewModel;
+            var scan = Head.Shown<SensorsScanningPage>().ViewModel;
             Assert.True(RunUntil(() => scan.AllItems.Any(c => c.MacAddress == sensor.Mac), radio: true));
             scan.SelectedItem = scan.AllItems.Single(c => c.MacAddress == sensor.Mac);
-            return OnScreen<NewSensorTestingPage>().ViewModel;
+            return Head.Shown<NewSensorTestingPage>().ViewModel;
         }
 
         static void PickMix(ICommand command, string name)
         {
             command.Execute(null);
-            var mixes = OnScreen<SCMixesPage>().ViewModel;
+            var mixes = Head.Shown<SCMixesPage>().ViewModel;
             mixes.SelectedItem = mixes.AllMixListItems.SelectMany(group => group).Single(c => c.DBEntity.Name == name);
             Assert.True(RunUntil(() => !(HeadlessForms.VisiblePage is SCMixesPage)));
         }
@@ -110,9 +104,9 @@ namespace LanviNo.Tests
         static void PickThreshold(NewSensorViewModel form, string name)
         {
             form.PickThresholdCommand.Execute(null);
-            var thresholds = OnScreen<ThresholdsPage>().ViewModel;
+            var thresholds = Head.Shown<ThresholdsPage>().ViewModel;
             thresholds.SelectedItem = thresholds.AllItems.Single(c => c.DBEntity.Name == name);
-            OnScreen<NewSensorTestingPage>();
+            Head.Shown<NewSensorTestingPage>();
         }
 
         /// <summary>Taps the sensor's row once its signal is as expected; returns the data page.</summary>
@@ -120,7 +114,7 @@ namespace LanviNo.Tests
         {
             Assert.True(RunUntil(() => sensors.AllItems.Any(c => c.DBEntity.MacAddress == mac && c.Device.HasSignal == signal), radio: true));
             sensors.SelectedItem = sensors.AllItems.Single(c => c.DBEntity.MacAddress == mac);
-            var page = OnScreen<SensorDataPage>();
+            var page = Head.Shown<SensorDataPage>();
             Assert.True(RunUntil(() => ((SensorDataViewModel)page.BindingContext).IsDownloadingFinished, radio: true));
             return page;
         }
@@ -146,7 +140,7 @@ namespace LanviNo.Tests
         {
             var section = Start();
             OpenSensors(section).BottomButtonCommand.Execute(null);
-            var scan = OnScreen<SensorsScanningPage>().ViewModel;
+            var scan = Head.Shown<SensorsScanningPage>().ViewModel;
 
             Assert.True(RunUntil(() => scan.AllItems.Count == 2, radio: true));
             Assert.Equal(radio.Sensors.Where(s => s.InRange).Select(s => s.Mac).OrderBy(m => m), scan.AllItems.Select(c => c.MacAddress).OrderBy(m => m));
@@ -175,10 +169,10 @@ namespace LanviNo.Tests
             form.TaggedBy = "Ann";
             PickThreshold(form, "Cold");
             PickMix(form.PickMixCommand, TtfMix);
-            OnScreen<NewSensorTestingPage>();
+            Head.Shown<NewSensorTestingPage>();
             form.BottomButtonCommand.Execute(null);
 
-            OnScreen<SensorsPage>();
+            Head.Shown<SensorsPage>();
             var tagged = section.Sensors.Single();
             Assert.Equal(("Slab 1", sensor.Mac, "Ann", (int)DeviceType.LanviNo), (tagged.Name, tagged.MacAddress, tagged.CreatedBy, tagged.DeviceType));
             Assert.Equal("Cold", tagged.Threshold.Name);
@@ -204,7 +198,7 @@ namespace LanviNo.Tests
             form.Name = "Slab 1";
             form.BottomButtonCommand.Execute(null);
 
-            OnScreen<SensorsPage>();
+            Head.Shown<SensorsPage>();
             Assert.Equal(new[] { form.Entity.UUID }, dal.GetAllActiveSensorsByMac(sensor.Mac, section.Project).Select(s => s.UUID));
             Assert.True(earlier.IsDeleted);
             GTBLEManager.Instance().StopScanning();
@@ -235,7 +229,7 @@ namespace LanviNo.Tests
 
             StandIn.Answer(StringService.GetLocalizedString("all_edit"));
             sensors.OnRightImageTapped(Cell(near.Mac));
-            var form = OnScreen<NewSensorTestingPage>().ViewModel;
+            var form = Head.Shown<NewSensorTestingPage>().ViewModel;
             Assert.Equal((TtfMix, "Cold"), (form.MixName, form.ThresholdName));
             Assert.False(form.BottomButtonCommand.CanExecute(null));
             form.Name = "Slab 1b";
@@ -246,7 +240,7 @@ namespace LanviNo.Tests
             Assert.True(RunUntil(() => form.PickedImageBytes != null));
             form.BottomButtonCommand.Execute(null);
 
-            OnScreen<SensorsPage>();
+            Head.Shown<SensorsPage>();
             var stored = dal.GetSensorByUUID(edited.UUID);
             Assert.Equal(("Slab 1b", EaMix, "Warm"), (stored.Name, stored.Mix.Name, stored.Threshold.Name));
             // The photo is uploaded, then only its link stays.
@@ -294,7 +288,7 @@ namespace LanviNo.Tests
 
             // Left, three more samples logged, opened again.
             ((SensorDataViewModel)page.BindingContext).BackButtonPressed(null);
-            OnScreen<SensorsPage>();
+            Head.Shown<SensorsPage>();
             sensor.Advance(TimeSpan.FromMinutes(3 * sensor.IntervalMinutes));
             OpenData(sensors, sensor.Mac, signal: true);
             Assert.Equal(count + 3, stored.TemperaturesData.Count);
@@ -302,7 +296,7 @@ namespace LanviNo.Tests
             Assert.Equal(count, GTBLEManager.Instance().CurrentSensor.StartingLogCount);
             ((SensorDataViewModel)HeadlessForms.VisiblePage.BindingContext).BackButtonPressed(null);
 
-            OnScreen<SensorsPage>();
+            Head.Shown<SensorsPage>();
             sensor.InRange = false;
             page = OpenData(sensors, sensor.Mac, signal: false);
             Assert.Equal(StringService.GetLocalizedString("sensor_data_offline"), page.detailViewModel.SensorStatus);
@@ -360,7 +354,7 @@ namespace LanviNo.Tests
             Assert.Equal("15.0", detail.MinimumTemperature);
 
             PickMix(detail.PickMix, EaMix);
-            OnScreen<SensorDataPage>();
+            Head.Shown<SensorDataPage>();
             Assert.True(RunUntil(() => stored.Mix?.Name == EaMix));
             AssertComputed(6);
 
@@ -394,7 +388,7 @@ namespace LanviNo.Tests
             Assert.Equal(0, dal.GetSensorByUUID(uuids[0]).PouringTimeAt);
             ((SensorDataViewModel)page.BindingContext).BackButtonPressed(null);
 
-            OnScreen<SensorsPage>();
+            Head.Shown<SensorsPage>();
             page = OpenData(sensors, "00:07:80:1A:00:08", signal: false);
             var poured = DateTime.Now.Date.AddHours(-20);
             StandIn.Answer(poured.Date, poured.TimeOfDay);

@@ -30,12 +30,6 @@ namespace LanviNo.Tests
 
         static string Text(string key) => StringService.GetLocalizedString(key);
 
-        static T WaitFor<T>() where T : Page
-        {
-            Assert.True(HeadlessForms.RunUntil(() => HeadlessForms.VisiblePage is T, Wait), typeof(T).Name + " expected, on screen: " + HeadlessForms.VisiblePage);
-            return (T)HeadlessForms.VisiblePage;
-        }
-
         static TVm Vm<TVm>() where TVm : class => (TVm)HeadlessForms.VisiblePage.BindingContext;
 
         static void Until(Func<bool> condition, string what) => Assert.True(HeadlessForms.RunUntil(condition, Wait), what);
@@ -53,16 +47,12 @@ namespace LanviNo.Tests
 
         static void Back() => HeadlessForms.Run(() => ServiceLocator.GetService<INavigationService>().GoBack());
 
-        static JArray Requests() => JArray.Parse(new HttpClient().GetStringAsync("http://127.0.0.1:8000/_standin/requests").Result);
-
-        static JObject ServerState() => JObject.Parse(new HttpClient().GetStringAsync("http://127.0.0.1:8000/_standin/state").Result);
-
         // Starts as a user who has seen the walkthrough (and, with a producer, chosen one): restarts once after setting it.
         static string StartPastWalkthrough(bool withProducer, string folder = null)
         {
             folder = folder ?? Head.NewDataFolder();
             Head.Start(null, folder);
-            WaitFor<WalkThroughSwipeView>();
+            Head.Shown<WalkThroughSwipeView>();
             AppProperties.Instance().IsTutorialViewed = true;
             AppProperties.Instance().IsTermAndConditionAccepted = true;
             if (withProducer)
@@ -81,7 +71,7 @@ namespace LanviNo.Tests
         static MasterPage OpenMenu()
         {
             ((MainPage)Application.Current.MainPage).IsPresented = true;
-            return WaitFor<MasterPage>();
+            return Head.Shown<MasterPage>();
         }
 
         static void MenuItem(string key)
@@ -99,7 +89,7 @@ namespace LanviNo.Tests
             Until(() =>
             {
                 System.Threading.Thread.Sleep(50);
-                var requests = Requests();
+                var requests = CloudStandIn.Requests();
                 if (requests.Count != count || requests.Any(r => r["status"] == null))
                 {
                     count = requests.Count;
@@ -111,9 +101,9 @@ namespace LanviNo.Tests
 
         static LoginViewModel OpenLogin()
         {
-            WaitFor<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             Tap(Tree(OpenMenu()).OfType<Button>().Single(b => b.Text == Text("side_bar_login")));
-            WaitFor<LoginPage>();
+            Head.Shown<LoginPage>();
             Settle();
             return Vm<LoginViewModel>();
         }
@@ -129,13 +119,13 @@ namespace LanviNo.Tests
         public void WalkthroughTermsAcceptedLegalInfoShownAndTheEndLeadsToProducers()
         {
             Head.Start();
-            var walkthrough = WaitFor<WalkThroughSwipeView>();
+            var walkthrough = Head.Shown<WalkThroughSwipeView>();
             var link = Tree(walkthrough).OfType<Label>().Single(l => l.Text == Text("tnc_hyperlinktext"));
             Tap(link);
-            var legal = WaitFor<LegalInfo>();
+            var legal = Head.Shown<LegalInfo>();
             Assert.Contains("Terms of use", ((LegalInfoViewModel)legal.BindingContext).legalText.Html);
             Back();
-            WaitFor<WalkThroughSwipeView>();
+            Head.Shown<WalkThroughSwipeView>();
 
             Tap(Tree(walkthrough).OfType<Button>().Single(b => b.Text == Text("tnc_accept")));
             Assert.True(AppProperties.Instance().IsTermAndConditionAccepted);
@@ -146,7 +136,7 @@ namespace LanviNo.Tests
             carousel.Position = vm.ItemsSource.Count - 1;
             Assert.Equal(vm.ItemsSource.Count - 1, vm.Position);
             Tap(Tree(vm.ItemsSource.Last()).OfType<Button>().Single(b => b.IsVisible));
-            WaitFor<ProducerPage>();
+            Head.Shown<ProducerPage>();
             Assert.True(AppProperties.Instance().IsTutorialViewed);
         }
 
@@ -154,21 +144,21 @@ namespace LanviNo.Tests
         public void ProducerFromTheCloudAndItsPlantsAreChosenAndThemeTheApp()
         {
             StartPastWalkthrough(false);
-            WaitFor<ProducerPage>();
+            Head.Shown<ProducerPage>();
             var producers = Vm<ProducersViewModel>();
             Until(() => producers.AllItems.Count == 2, "the seed's producers listed");
             Assert.False(producers.BottomButtonCommand.CanExecute(null));
             producers.SelectedItem = producers.AllItems.Single(c => c.DBEntity.Name == Northwind);
             producers.BottomButtonCommand.Execute(null);
 
-            WaitFor<PlantsPage>();
+            Head.Shown<PlantsPage>();
             var plants = Vm<PlantsViewModel>();
             Assert.Equal(new[] { "Hamilton - Harbor Plant", "Toronto - North Plant" }, plants.AllItems.Select(c => c.Title));
             Assert.False(plants.BottomButtonCommand.CanExecute(null));
             plants.SelectedItem = plants.AllItems[1];
             plants.BottomButtonCommand.Execute(null);
 
-            WaitFor<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             Assert.Equal(Northwind, SelectedProducerManager.SelectedProducer.Name);
             Assert.Equal(new[] { plants.AllItems[1].DBEntity.UUID }, SelectedProducerManager.SelectedPlantUUIDList);
             Assert.Equal(Color.FromHex("#F2F7F3"), ThemeManager.Current.BackgroundColor);
@@ -176,17 +166,17 @@ namespace LanviNo.Tests
 
             // Changing the producer: the same one chosen again shows its saved plant ticked.
             MenuItem("side_bar_changeproducer");
-            WaitFor<ProducerPage>();
+            Head.Shown<ProducerPage>();
             producers = Vm<ProducersViewModel>();
             Until(() => producers.AllItems.Any(c => c.IsChecked), "the chosen producer ticked");
             producers.SelectedItem = producers.AllItems.Single(c => c.IsChecked);
             producers.BottomButtonCommand.Execute(null);
-            WaitFor<PlantsPage>();
+            Head.Shown<PlantsPage>();
             plants = Vm<PlantsViewModel>();
             Assert.Equal(new[] { false, true }, plants.AllItems.Select(c => c.IsChecked));
             plants.SelectedItem = plants.AllItems[0];
             plants.BottomButtonCommand.Execute(null);
-            WaitFor<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             Assert.Equal(2, SelectedProducerManager.SelectedPlantUUIDList.Count);
             Settle();
         }
@@ -195,7 +185,7 @@ namespace LanviNo.Tests
         public void EachMenuItemOpensItsPage()
         {
             StartPastWalkthrough(true);
-            WaitFor<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             var pages = new (string key, Type page)[]
             {
                 ("all_archived_project", typeof(ArchivedProjectsPage)), ("side_bar_sc_mix", typeof(SCMixesPage)),
@@ -207,7 +197,7 @@ namespace LanviNo.Tests
                 MenuItem(key);
                 Until(() => page.IsInstanceOfType(HeadlessForms.VisiblePage), key + " opens " + page.Name);
                 Back();
-                WaitFor<ActiveProjectsPage>();
+                Head.Shown<ActiveProjectsPage>();
             }
         }
 
@@ -226,14 +216,14 @@ namespace LanviNo.Tests
             Assert.Equal(Text("login_password_incorrect"), login.FailureMessage);
 
             Login(login, AuthTests.User, AuthTests.Password);
-            WaitFor<SplashPage>();
-            WaitFor<ActiveProjectsPage>();
+            Head.Shown<SplashPage>();
+            Head.Shown<ActiveProjectsPage>();
             Assert.True(Menu().IsLogoutVisible);
             Assert.Equal(AuthTests.User, Menu().UserName);
             Assert.Equal("Demo Concrete Co.", Menu().CompanyName);
             Assert.Contains(StandIn.Records, r => r.Contains(Text("login_success")));
             var token = "Bearer " + Account.Current.Token.AccessToken;
-            Until(() => Requests().Any(r => (string)r["path"] == "/backend/api/lanvino/v2/sync/request/" && (string)r["authorization"] == token), "the first sync");
+            Until(() => CloudStandIn.Requests().Any(r => (string)r["path"] == "/backend/api/lanvino/v2/sync/request/" && (string)r["authorization"] == token), "the first sync");
             Settle();
         }
 
@@ -265,16 +255,16 @@ namespace LanviNo.Tests
             StartPastWalkthrough(true);
             var login = OpenLogin();
             login.OpenSignUpPageCommand.Execute(null);
-            Assert.Equal("https://www.signup.example/cloud-signup/", ((LoginWebLinksViewModel)WaitFor<LoginWebLinks>().BindingContext).LoginWebLinks);
+            Assert.Equal("https://www.signup.example/cloud-signup/", ((LoginWebLinksViewModel)Head.Shown<LoginWebLinks>().BindingContext).LoginWebLinks);
             Back();
-            WaitFor<LoginPage>();
+            Head.Shown<LoginPage>();
             login.ForgotPasswordPageCommand.Execute(null);
-            Assert.Equal(AppProperties.Instance().ForgotPasswordLink, ((LoginWebLinksViewModel)WaitFor<LoginWebLinks>().BindingContext).LoginWebLinks);
+            Assert.Equal(AppProperties.Instance().ForgotPasswordLink, ((LoginWebLinksViewModel)Head.Shown<LoginWebLinks>().BindingContext).LoginWebLinks);
             Back();
-            WaitFor<LoginPage>();
+            Head.Shown<LoginPage>();
 
             login.SkipTapCommand.Execute(null);
-            WaitFor<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             Assert.True(Account.Current.IsAnonymous);
             Assert.True(Menu().IsLoginVisible);
         }
@@ -283,12 +273,12 @@ namespace LanviNo.Tests
         {
             AppProperties.Instance().IsLoginTransferred = true;
             Login(OpenLogin(), user, AuthTests.Password);
-            WaitFor<SplashPage>();
-            WaitFor<ActiveProjectsPage>();
+            Head.Shown<SplashPage>();
+            Head.Shown<ActiveProjectsPage>();
             Settle();
         }
 
-        static List<JObject> ServerProjects() => ServerState()["Projects"].Values<JProperty>().Select(p => (JObject)p.Value["Json"]).ToList();
+        static List<JObject> ServerProjects() => CloudStandIn.State()["Projects"].Values<JProperty>().Select(p => (JObject)p.Value["Json"]).ToList();
 
         [Fact]
         public void LogoutRemovesTheCompanysDataAndRestartsTheAnonymousSync()
@@ -311,7 +301,7 @@ namespace LanviNo.Tests
 
             new HttpClient().DeleteAsync("http://127.0.0.1:8000/_standin/requests").Wait();
             HeadlessForms.AdvanceTime(TimeSpan.FromSeconds(61));
-            Until(() => Requests().Any(r => (string)r["path"] == "/backend/api/lanvino/v2/sync/request/" && (string)r["authorization"] != authed && r["status"] != null), "the anonymous periodic sync");
+            Until(() => CloudStandIn.Requests().Any(r => (string)r["path"] == "/backend/api/lanvino/v2/sync/request/" && (string)r["authorization"] != authed && r["status"] != null), "the anonymous periodic sync");
             Settle();
         }
 
@@ -324,7 +314,7 @@ namespace LanviNo.Tests
             Account.Current.Save();
 
             Head.Start(null, folder);
-            WaitFor<LoginPage>();
+            Head.Shown<LoginPage>();
             Assert.True(Account.Current.IsAnonymous);
         }
 
@@ -337,14 +327,14 @@ namespace LanviNo.Tests
             dal.Add(new Project { Name = "Tunnel" });
             Login(OpenLogin(), AuthTests.User, AuthTests.Password);
 
-            WaitFor<MigrationPage>();
+            Head.Shown<MigrationPage>();
             var migration = Vm<MigrationViewModel>();
             Assert.Equal(new[] { "Bridge", "Tunnel" }, migration.AllItems.Select(c => c.DBEntity.Name).OrderBy(n => n));
             migration.SelectedItem = migration.AllItems.Single(c => c.DBEntity.Name == "Bridge");
             StandIn.Answer(false);
             migration.BottomButtonCommand.Execute(null);
 
-            WaitFor<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             Assert.True(AppProperties.Instance().IsLoginTransferred);
             const string company = "5b0c3f3e-8d7a-4c8e-9a51-1f2d3c4b5a60";
             Until(() => ServerProjects().Any(p => (string)p["name"] == "Bridge" && (string)p["company_uuid"] == company), "the copy pushed into the company");
@@ -358,7 +348,7 @@ namespace LanviNo.Tests
             StartPastWalkthrough(true);
             DALServiceManager.UISingleton().Add(new ParameterThreshold { Name = "Winter", TempLimitLower = 10, TempLimitUpper = 30 });
             MenuItem("all_settings");
-            var settings = WaitFor<SettingPage>();
+            var settings = Head.Shown<SettingPage>();
             var vm = (SettingViewModel)settings.BindingContext;
             var scanning = AppSettingValues.GetScanningType();
             vm.SelectedUnit = vm.Units[1];
@@ -369,7 +359,7 @@ namespace LanviNo.Tests
             Assert.NotEqual(scanning, AppSettingValues.GetScanningType());
 
             ((ITableViewController)table).Model.RowSelected(cells.OfType<TextCell>().Single());
-            WaitFor<ThresholdsPage>();
+            Head.Shown<ThresholdsPage>();
             var cell = Vm<ThresholdsViewModel>().AllItems.Single();
             Assert.Equal(new[] { "50", " - ", "86", " " + Text("all_f_uppercase") }, cell.Subtitle.Spans.Take(4).Select(span => span.Text));
         }
@@ -379,22 +369,22 @@ namespace LanviNo.Tests
         {
             StartPastWalkthrough(true);
             MenuItem("all_about");
-            var vm = (AboutViewModel)WaitFor<AboutPage>().BindingContext;
+            var vm = (AboutViewModel)Head.Shown<AboutPage>().BindingContext;
             Assert.Equal(ServiceLocator.GetService<IAppInfo>().AppVersion, vm.Version);
             vm.LegalInfoTapCommand.Execute(null);
-            WaitFor<LegalInfo>();
+            Head.Shown<LegalInfo>();
             Back();
-            WaitFor<AboutPage>();
+            Head.Shown<AboutPage>();
             vm.TransferCommand.Execute(null);
-            WaitFor<MigrationPage>();
+            Head.Shown<MigrationPage>();
             Back();
-            WaitFor<AboutPage>();
+            Head.Shown<AboutPage>();
 
             StandIn.Answer("6767", "Development");
             vm.AppVersionTapCommand.Execute(null);
-            Assert.Equal(Text("all_app_name_lanvino"), ((SplashPageViewModel)WaitFor<SplashPage>().BindingContext).SplashScreenText);
+            Assert.Equal(Text("all_app_name_lanvino"), ((SplashPageViewModel)Head.Shown<SplashPage>().BindingContext).SplashScreenText);
             Assert.Equal("Development", AppProperties.Instance().Environment);
-            WaitFor<WalkThroughSwipeView>();
+            Head.Shown<WalkThroughSwipeView>();
         }
 
         [Fact]
@@ -403,7 +393,7 @@ namespace LanviNo.Tests
             StartPastWalkthrough(true);
             LoginToMain();
             MenuItem("all_about");
-            var vm = (AboutViewModel)WaitFor<AboutPage>().BindingContext;
+            var vm = (AboutViewModel)Head.Shown<AboutPage>().BindingContext;
             StandIn.Answer("6767", "Testing");
             vm.AppVersionTapCommand.Execute(null);
             Until(() => StandIn.Records.Any(r => r.Contains("Please Logout before changing environment!")), "the refusal");
@@ -416,33 +406,33 @@ namespace LanviNo.Tests
         {
             StartPastWalkthrough(true);
             MenuItem("all_help");
-            var help = WaitFor<TutorialsListView>();
+            var help = Head.Shown<TutorialsListView>();
             var list = Tree(help).OfType<ListView>().Single();
             var items = help.ViewModel.AllItems.ToList();
             Assert.Equal(7, items.Count);
             foreach (var item in items.Take(5))
             {
                 list.SelectedItem = item;
-                var tutorial = WaitFor<TutorialSwipeView>();
+                var tutorial = Head.Shown<TutorialSwipeView>();
                 ((CarouselView.FormsPlugin.Abstractions.CarouselViewControl)tutorial.Content).Position = tutorial.ViewModel.ItemsSource.Count - 1;
                 Tap(Tree(tutorial.ViewModel.ItemsSource.Last()).OfType<Button>().Single(b => b.IsVisible));
-                WaitFor<TutorialsListView>();
+                Head.Shown<TutorialsListView>();
             }
 
             list.SelectedItem = items[5];
-            var walkthrough = (WalkThroughSwipeViewModel)WaitFor<WalkThroughSwipeView>().BindingContext;
+            var walkthrough = (WalkThroughSwipeViewModel)Head.Shown<WalkThroughSwipeView>().BindingContext;
             Tap(Tree(walkthrough.ItemsSource.Last()).OfType<Button>().Single(b => b.IsVisible));
-            WaitFor<TutorialsListView>();
+            Head.Shown<TutorialsListView>();
 
             list.SelectedItem = items[6];
-            Assert.StartsWith("http", ((MoreInfoViewModel)WaitFor<MoreInfo>().BindingContext).FAQLink);
+            Assert.StartsWith("http", ((MoreInfoViewModel)Head.Shown<MoreInfo>().BindingContext).FAQLink);
         }
 
         [Fact]
         public void ContactUsCallsOrEmailsTheProducer()
         {
             StartPastWalkthrough(true);
-            WaitFor<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             StandIn.Answer(true, Text("all_call"));
             MenuItem("all_contact_us");
             Until(() => StandIn.Records.Contains("Messaging.MakePhoneCall: +1 555 0199"), "the producer's number dialed");
@@ -456,7 +446,7 @@ namespace LanviNo.Tests
         public void MenuItemsFollowTheAccountsPermissions()
         {
             var folder = StartPastWalkthrough(true);
-            WaitFor<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             Func<bool> archived = () => Menu().AllItems.Any(i => i.Title == Text("all_archived_project"));
             Assert.True(archived());
             Assert.True(Menu().IsLoginVisible);
@@ -468,7 +458,7 @@ namespace LanviNo.Tests
             Account.Current.Save();
 
             Head.Start(null, folder);
-            WaitFor<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             Assert.False(archived());
             Assert.True(Menu().IsLogoutVisible);
         }
@@ -477,7 +467,7 @@ namespace LanviNo.Tests
         public void AChosenProducerMissingFromTheDatabaseIsChosenAgain()
         {
             var folder = StartPastWalkthrough(true);
-            WaitFor<ActiveProjectsPage>();
+            Head.Shown<ActiveProjectsPage>();
             Settle();
             var realm = Core.DAL.DBResourceManager.GetRealmInstance();
             using (var transaction = realm.BeginWrite())
@@ -487,7 +477,7 @@ namespace LanviNo.Tests
             }
 
             Head.Start(null, folder);
-            WaitFor<ProducerPage>();
+            Head.Shown<ProducerPage>();
         }
     }
 }

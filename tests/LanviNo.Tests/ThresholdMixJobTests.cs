@@ -57,12 +57,6 @@ namespace LanviNo.Tests
             Dal.CommitTransaction();
         }
 
-        static T Shown<T>() where T : Page
-        {
-            Assert.True(HeadlessForms.RunUntil(() => HeadlessForms.VisiblePage is T, Wait), "shown: " + HeadlessForms.VisiblePage);
-            return (T)HeadlessForms.VisiblePage;
-        }
-
         // The chosen plant's mixes once the page's refresh from the cloud has replaced the stale copy.
         static ConcreteMixList Refreshed(SCMixesPage page)
         {
@@ -88,17 +82,17 @@ namespace LanviNo.Tests
             sensor.SetTemperatures(Enumerable.Repeat(20f, 48).ToList());
             Dal.AddSensorToSection(sensor, section);
             ServiceLocator.GetService<INavigationService>().NavigateModalAsync("NewSensor", sensor);
-            return Shown<NewSensorTestingPage>().ViewModel;
+            return Head.Shown<NewSensorTestingPage>().ViewModel;
         }
 
         static ThresholdsViewModel OpenThresholds(MainPage main, bool imperial = false)
         {
             SideMenu(main, "all_settings");
-            var settings = (SettingViewModel)Shown<SettingPage>().BindingContext;
+            var settings = (SettingViewModel)Head.Shown<SettingPage>().BindingContext;
             if (imperial)
                 settings.SelectedUnit = settings.Units[1];
             settings.ThresholdTapCommand.Execute(null);
-            return Shown<ThresholdsPage>().ViewModel;
+            return Head.Shown<ThresholdsPage>().ViewModel;
         }
 
         // Save is refused with this warning and the form stays open.
@@ -121,7 +115,7 @@ namespace LanviNo.Tests
             var list = OpenThresholds(StartAtMain());
             list.BottomButtonCommand.Execute(null);
 
-            var form = Shown<NewThresholdPage>().ViewModel;
+            var form = Head.Shown<NewThresholdPage>().ViewModel;
             form.Name = "Winter";
             form.OptionTemperatureCheckCommand.Execute(null);
             form.MinimumTemperature = "5";
@@ -130,7 +124,7 @@ namespace LanviNo.Tests
             form.StrengthOrHumidity = "40";
             form.BottomButtonCommand.Execute(null);
 
-            Shown<ThresholdsPage>();
+            Head.Shown<ThresholdsPage>();
             var cell = Assert.Single(list.AllItems);
             Assert.Equal("5 - 30 °C    40 %", Text(cell.Subtitle));
             var stored = Dal.GetThresholdByUUID(cell.DBEntity.UUID);
@@ -143,10 +137,10 @@ namespace LanviNo.Tests
             HeadlessForms.AdvanceTime(TimeSpan.FromSeconds(6));
 
             list.SelectedItem = cell;
-            form = Shown<NewThresholdPage>().ViewModel;
+            form = Head.Shown<NewThresholdPage>().ViewModel;
             form.MaximumTemperature = "25";
             form.BottomButtonCommand.Execute(null);
-            Shown<ThresholdsPage>();
+            Head.Shown<ThresholdsPage>();
             Assert.Equal(25.0, Dal.GetThresholdByUUID(stored.UUID).TempLimitUpper);
 
             StandIn.Answer(StringService.GetLocalizedString("all_delete"), true);
@@ -164,9 +158,9 @@ namespace LanviNo.Tests
             var form = EditSensor(0, out var sensor);
 
             form.PickThresholdCommand.Execute(null);
-            var list = Shown<ThresholdsPage>().ViewModel;
+            var list = Head.Shown<ThresholdsPage>().ViewModel;
             list.SelectedItem = list.AllItems.Single();
-            Shown<NewSensorTestingPage>();
+            Head.Shown<NewSensorTestingPage>();
             Assert.Equal("Cold", form.ThresholdName);
             Assert.Equal("5 - 30 °C", Text(form.ThresholdTemperatureLimits));
             form.BottomButtonCommand.Execute(null);
@@ -183,7 +177,7 @@ namespace LanviNo.Tests
             var main = StartAtMain();
             RenameMix("stale");
             SideMenu(main, "side_bar_sc_mix");
-            var plant = Refreshed(Shown<SCMixesPage>());
+            var plant = Refreshed(Head.Shown<SCMixesPage>());
             Assert.Equal("North Plant", plant.Header);
             Assert.Equal(new[] { "NW 30 MPa (TTF)", "NW 35 MPa (EA)" }, plant.Select(m => m.Title).OrderBy(n => n));
             ServiceLocator.GetService<INavigationService>().GoBack();
@@ -191,9 +185,9 @@ namespace LanviNo.Tests
             var form = EditSensor(1700000000, out var sensor);
             RenameMix("stale");
             form.PickMixCommand.Execute(null);
-            var page = Shown<SCMixesPage>();
+            var page = Head.Shown<SCMixesPage>();
             page.ViewModel.SelectedItem = Refreshed(page).Single(m => m.Title == "NW 30 MPa (TTF)");
-            Shown<NewSensorTestingPage>();
+            Head.Shown<NewSensorTestingPage>();
             Assert.True(HeadlessForms.RunUntil(() => form.MixName == "NW 30 MPa (TTF)", Wait));
             form.BottomButtonCommand.Execute(null);
 
@@ -208,7 +202,7 @@ namespace LanviNo.Tests
         {
             var list = OpenThresholds(StartAtMain());
             list.BottomButtonCommand.Execute(null);
-            var form = Shown<NewThresholdPage>().ViewModel;
+            var form = Head.Shown<NewThresholdPage>().ViewModel;
 
             Assert.False(form.BottomButtonCommand.CanExecute(null));
             form.Name = "Bad";
@@ -246,16 +240,16 @@ namespace LanviNo.Tests
             Assert.Equal("41 - 86 °F    n/a", Text(list.AllItems.Single().Subtitle));
 
             list.SelectedItem = list.AllItems.Single();
-            var form = Shown<NewThresholdPage>().ViewModel;
+            var form = Head.Shown<NewThresholdPage>().ViewModel;
             Assert.Equal(("41", "86"), (form.MinimumTemperature, form.MaximumTemperature));
             form.MaximumTemperature = "104";
             form.BottomButtonCommand.Execute(null);
-            Shown<ThresholdsPage>();
+            Head.Shown<ThresholdsPage>();
             // The second option of LanviNo is humidity: a strength limit from elsewhere is kept.
             Assert.Equal((5.0, 40.0, 20.0), (site.TempLimitLower, site.TempLimitUpper, site.StrengthLimit));
 
             list.BottomButtonCommand.Execute(null);
-            form = Shown<NewThresholdPage>().ViewModel;
+            form = Head.Shown<NewThresholdPage>().ViewModel;
             form.Name = "Cold";
             form.OptionTemperatureCheckCommand.Execute(null);
             form.MinimumTemperature = "-40";
