@@ -16,8 +16,6 @@ namespace Core.UI.SyncTasks
         private static long SecondsToUploadOneImage = 30;
         private static long SecondsToUploadAllImages = 300;
 
-        private static bool IsUploading;
-
         public static void StartTimerForUploadAllImages(long secondsToUploadAllImages = 999999, bool mockAzureStatus = true)
         {
             if (secondsToUploadAllImages != 999999)
@@ -29,9 +27,7 @@ namespace Core.UI.SyncTasks
             {
                 Task.Run(async () =>
                 {
-                    IsUploading = true;
                     await UploadAllImages(mockAzureStatus);
-                    IsUploading = false;
                 });
 
                 return true;
