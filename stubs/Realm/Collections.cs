@@ -64,7 +64,11 @@ namespace Realms
             _items = items;
             _fire = fire;
             _last = items();
-            lock (store) store.Subs.Add(this);
+            lock (store)
+            {
+                store.Subs.Add(this);
+                if (_context != null) store.Loop = _context;
+            }
         }
 
         public void Check(HashSet<Row> modified)
