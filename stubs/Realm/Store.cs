@@ -124,6 +124,7 @@ namespace Realms
         long _nextId = 1;
         readonly Dictionary<ClassInfo, List<Row>> _rows = new Dictionary<ClassInfo, List<Row>>();
         readonly SemaphoreSlim _writeLock = new SemaphoreSlim(1);
+        int _writerThread;
         List<(Row Row, object[] Vals)> _committed = new List<(Row, object[])>();
         Dictionary<Row, (object[] Vals, string Json)> _text = new Dictionary<Row, (object[], string)>();
 
@@ -147,7 +148,19 @@ namespace Realms
 
         public RealmObject[] Objects(ClassInfo ci)
         {
-            lock (this) return RowsOf(ci).Select(r => r.Obj).ToArray();
+            lock (this)
+            {
+                AwaitOtherWriter();
+                return RowsOf(ci).Select(r => r.Obj).ToArray();
+            }
+        }
+
+        // A query does not see another thread's open write transaction: as Realm reads the last committed version,
+        // it waits for the commit (a few seconds at most).
+        void AwaitOtherWriter()
+        {
+            var until = DateTime.UtcNow.AddSeconds(5);
+            while (Writer != null && _writerThread != Environment.CurrentManagedThreadId && DateTime.UtcNow < until) Monitor.Wait(this, 100);
         }
 
         public void CheckWrite()
@@ -199,7 +212,11 @@ namespace Realms
             var origin = ci.Props.First(o => o.Name == p.BacklinkOf);
             Func<IEnumerable> source = () =>
             {
-                lock (this) return RowsOf(ci).Select(r => r.Obj).Where(o => origin.LinksTo(o, target)).ToArray();
+                lock (this)
+                {
+                    AwaitOtherWriter();
+                    return RowsOf(ci).Select(r => r.Obj).Where(o => origin.LinksTo(o, target)).ToArray();
+                }
             };
             return (IQueryable)Activator.CreateInstance(typeof(RealmResults<>).MakeGenericType(p.Elem), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { this, source }, null);
         }
@@ -291,7 +308,11 @@ namespace Realms
         public void Begin(Realm realm)
         {
             _writeLock.Wait();
-            lock (this) Writer = realm;
+            lock (this)
+            {
+                Writer = realm;
+                _writerThread = Environment.CurrentManagedThreadId;
+            }
         }
 
         public void Commit(Realm realm)
@@ -337,6 +358,7 @@ namespace Realms
                 _committed = snap;
                 Written.Clear();
                 Writer = null;
+                Monitor.PulseAll(this);
             }
             _writeLock.Release();
             foreach (var (row, names) in changed)
@@ -385,6 +407,7 @@ namespace Realms
                 Apply(_committed);
                 Written.Clear();
                 Writer = null;
+                Monitor.PulseAll(this);
             }
             _writeLock.Release();
         }
