@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using LanviNo.Headless;
 using Newtonsoft.Json.Linq;
 using StandIns;
@@ -25,12 +27,15 @@ namespace LanviNo.Tests
             var app = Program.Start(new HeadOptions { DataFolder = dataFolder ?? NewDataFolder(), AppClass = appClass, Environment = "Local", ServerAddress = "127.0.0.1", Link = link });
             // Set by a static initializer in a new process: the download manager's BLE manager of this start.
             SetStatic(typeof(Core.UI.SyncTasks.BLEDataDowloadingTaskManager), "gtBLEManagerInstance", Core.BLE.GTBLEManager.Instance());
+            // The test's thread is the program's main thread: what a tap starts there goes on in the main loop.
+            SynchronizationContext.SetSynchronizationContext(StandIns.Host.HeadlessForms.Run(() => Task.FromResult(SynchronizationContext.Current)));
             return app;
         }
 
         /// <summary>The static state a real restart would lose.</summary>
         static void ResetProcessState()
         {
+            SynchronizationContext.SetSynchronizationContext(null);
             SetStatic(typeof(Core.Authentication.Model.Account), "_instance", null);
             SetStatic(typeof(Core.Utility.Services.DeviceInformation), "_deviceUUID", null);
             SetStatic(typeof(Core.DAL.DBServices.DALServiceManager), "_instance", null);
