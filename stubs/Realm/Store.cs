@@ -365,7 +365,7 @@ namespace Realms
             {
                 foreach (var obj in row.Aliases.Prepend(row.Obj).ToArray())
                 {
-                    names.ForEach(n => Deliver(() => obj.RaiseCommitted(n)));
+                    names.ForEach(n => Notify(() => obj.RaiseCommitted(n)));
                 }
             }
             Subscription[] subs;
@@ -374,6 +374,14 @@ namespace Realms
             {
                 s.Check(modified);
             }
+        }
+
+        // As Realm does, an object's changes reach it on the loop's thread (where it is bound to the views).
+        void Notify(Action notify)
+        {
+            var loop = Loop;
+            if (loop != null && SynchronizationContext.Current != loop) loop.Post(_ => Deliver(notify), null);
+            else Deliver(notify);
         }
 
         public static void Deliver(Action notify)
