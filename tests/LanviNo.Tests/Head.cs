@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Threading;
@@ -22,6 +23,9 @@ namespace LanviNo.Tests
         /// <summary>Starts the app as a new process would, in the Local environment against the stand-in servers.</summary>
         public static Application Start(string appClass = null, string dataFolder = null, string link = null)
         {
+            // A restart ends what the earlier start still has under way: its answers must not land in this one.
+            if (dataFolder != null && Directory.Exists(dataFolder) && StandIns.Host.HeadlessForms.VisiblePage != null)
+                Settle();
             StandIn.Reset();
             ResetProcessState();
             var app = Program.Start(new HeadOptions { DataFolder = dataFolder ?? NewDataFolder(), AppClass = appClass, Environment = "Local", ServerAddress = "127.0.0.1", Link = link });
@@ -55,6 +59,26 @@ namespace LanviNo.Tests
         static void SetStatic(Type type, string field, object value)
         {
             type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+        }
+
+        // Waits while the app talks to the cloud, as a user waits for its loading dialog: until every request has
+        // its answer and none came for a second.
+        public static void Settle()
+        {
+            string last = null;
+            var quietSince = DateTime.UtcNow;
+            Assert.True(StandIns.Host.HeadlessForms.RunUntil(() =>
+            {
+                System.Threading.Thread.Sleep(50);
+                var requests = CloudStandIn.Requests();
+                // The stand-in keeps the last 500 requests: the newest one tells whether another came.
+                if (requests.LastOrDefault()?.ToString() != last || requests.Any(r => r["status"] == null))
+                {
+                    last = requests.LastOrDefault()?.ToString();
+                    quietSince = DateTime.UtcNow;
+                }
+                return DateTime.UtcNow - quietSince > TimeSpan.FromSeconds(1);
+            }, TimeSpan.FromSeconds(30)), "the app's requests settled");
         }
 
         /// <summary>Pumps the main loop until a page of type T is on screen, and returns it.</summary>

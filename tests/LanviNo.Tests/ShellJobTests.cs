@@ -80,31 +80,12 @@ namespace LanviNo.Tests
             Tree(menu).OfType<ListView>().Single().SelectedItem = Menu().AllItems.Single(i => i.Title == Text(key));
         }
 
-        // Waits while the app talks to the cloud, as a user waits for its loading dialog: until every request has
-        // its answer and none came for a second.
-        static void Settle()
-        {
-            var count = -1;
-            var quietSince = DateTime.UtcNow;
-            Until(() =>
-            {
-                System.Threading.Thread.Sleep(50);
-                var requests = CloudStandIn.Requests();
-                if (requests.Count != count || requests.Any(r => r["status"] == null))
-                {
-                    count = requests.Count;
-                    quietSince = DateTime.UtcNow;
-                }
-                return DateTime.UtcNow - quietSince > TimeSpan.FromSeconds(1);
-            }, "the app's requests settled");
-        }
-
         static LoginViewModel OpenLogin()
         {
             Head.Shown<ActiveProjectsPage>();
             Tap(Tree(OpenMenu()).OfType<Button>().Single(b => b.Text == Text("side_bar_login")));
             Head.Shown<LoginPage>();
-            Settle();
+            Head.Settle();
             return Vm<LoginViewModel>();
         }
 
@@ -178,7 +159,7 @@ namespace LanviNo.Tests
             plants.BottomButtonCommand.Execute(null);
             Head.Shown<ActiveProjectsPage>();
             Assert.Equal(2, SelectedProducerManager.SelectedPlantUUIDList.Count);
-            Settle();
+            Head.Settle();
         }
 
         [Fact]
@@ -224,7 +205,7 @@ namespace LanviNo.Tests
             Assert.Contains(StandIn.Records, r => r.Contains(Text("login_success")));
             var token = "Bearer " + Account.Current.Token.AccessToken;
             Until(() => CloudStandIn.Requests().Any(r => (string)r["path"] == "/backend/api/lanvino/v2/sync/request/" && (string)r["authorization"] == token), "the first sync");
-            Settle();
+            Head.Settle();
         }
 
         [Fact]
@@ -275,7 +256,7 @@ namespace LanviNo.Tests
             Login(OpenLogin(), user, AuthTests.Password);
             Head.Shown<SplashPage>();
             Head.Shown<ActiveProjectsPage>();
-            Settle();
+            Head.Settle();
         }
 
         static List<JObject> ServerProjects() => CloudStandIn.State()["Projects"].Values<JProperty>().Select(p => (JObject)p.Value["Json"]).ToList();
@@ -302,7 +283,7 @@ namespace LanviNo.Tests
             new HttpClient().DeleteAsync("http://127.0.0.1:8000/_standin/requests").Wait();
             HeadlessForms.AdvanceTime(TimeSpan.FromSeconds(61));
             Until(() => CloudStandIn.Requests().Any(r => (string)r["path"] == "/backend/api/lanvino/v2/sync/request/" && (string)r["authorization"] != authed && r["status"] != null), "the anonymous periodic sync");
-            Settle();
+            Head.Settle();
         }
 
         [Fact]
@@ -339,7 +320,7 @@ namespace LanviNo.Tests
             const string company = "5b0c3f3e-8d7a-4c8e-9a51-1f2d3c4b5a60";
             Until(() => ServerProjects().Any(p => (string)p["name"] == "Bridge" && (string)p["company_uuid"] == company), "the copy pushed into the company");
             Assert.DoesNotContain(ServerProjects(), p => (string)p["name"] == "Tunnel" && (string)p["company_uuid"] == company);
-            Settle();
+            Head.Settle();
         }
 
         [Fact]
@@ -468,7 +449,7 @@ namespace LanviNo.Tests
         {
             var folder = StartPastWalkthrough(true);
             Head.Shown<ActiveProjectsPage>();
-            Settle();
+            Head.Settle();
             var realm = Core.DAL.DBResourceManager.GetRealmInstance();
             using (var transaction = realm.BeginWrite())
             {
