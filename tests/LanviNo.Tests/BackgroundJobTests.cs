@@ -98,7 +98,9 @@ namespace LanviNo.Tests
             Action pass = () =>
             {
                 HeadlessForms.AdvanceTime(TimeSpan.FromSeconds(300));
-                failed = HeadlessForms.RunUntil(() => StandIn.Records.Count(r => r.StartsWith("Crashes.TrackError: StorageException")) == 2, TimeSpan.FromSeconds(30));
+                // Both uploads failed and their transactions (which set the links) were rolled back.
+                failed = HeadlessForms.RunUntil(() => StandIn.Records.Count(r => r.StartsWith("Crashes.TrackError: StorageException")) == 2
+                    && section.ImageLink == null && sensor.ImageLink == null, TimeSpan.FromSeconds(30));
             };
             typeof(AzureTests).GetMethod("WithAzuriteStopped", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { pass });
             Assert.True(failed);
