@@ -5,6 +5,7 @@ namespace Realms
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Threading;
     using Newtonsoft.Json.Linq;
     using Realms.Exceptions;
 
@@ -32,7 +33,12 @@ namespace Realms
             lock (Store.Open)
             {
                 // An instance another thread cached before a restart (the head forgets the open stores) is not reused.
-                if (_cache.TryGetValue(path, out realm) && !realm.IsClosed && Store.Open.TryGetValue(path, out var current) && current == realm.Store) return realm;
+                if (_cache.TryGetValue(path, out realm) && !realm.IsClosed && Store.Open.TryGetValue(path, out var current) && current == realm.Store)
+                {
+                    // The main thread is the one with a synchronization context: its loop gets the changes of the others.
+                    realm.Store.Loop ??= SynchronizationContext.Current;
+                    return realm;
+                }
                 var opened = Store.Open.TryGetValue(path, out var store);
                 realm = new Realm(config, store ?? new Store(path), null);
                 if (!opened)
@@ -41,6 +47,7 @@ namespace Realms
                     Store.Open[path] = realm.Store;
                 }
                 realm.Store.Instances++;
+                realm.Store.Loop ??= SynchronizationContext.Current;
             }
             _cache[path] = realm;
             return realm;
