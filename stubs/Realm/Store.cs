@@ -116,8 +116,8 @@ namespace Realms
         public bool Applying;
         public int Instances;
         public readonly List<Subscription> Subs = new List<Subscription>();
-        // The subscribers' loop (the main thread): as a Realm there sees another thread's commit only at its refresh,
-        // a row that another thread deletes turns invalid there when the loop's queue comes to it.
+        // The main thread's loop: as a Realm there sees another thread's commit only at its refresh, a row that another
+        // thread deletes turns invalid, and a changed object tells its views, when the loop's queue comes to it (Notify).
         public SynchronizationContext Loop;
         // Properties set in the open write transaction: as in Realm, a set counts as a change even to the same value.
         public readonly HashSet<(Row Row, string Mapped)> Written = new HashSet<(Row, string)>();
@@ -281,10 +281,8 @@ namespace Realms
                 var row = obj?._row;
                 if (row == null || row.Store != this) throw new ArgumentException("The object is not managed by this Realm.");
                 if (!row.Valid) throw new RealmInvalidObjectException("This object was already deleted.");
-                var loop = Loop;
-                if (loop != null && SynchronizationContext.Current != loop) loop.Post(_ => { lock (this) row.Valid = RowsOf(row.Class).Contains(row); }, null);
-                else row.Valid = false;
                 RowsOf(row.Class).Remove(row);
+                Notify(() => { lock (this) row.Valid = RowsOf(row.Class).Contains(row); });
                 // No cascade: links to it become null and lists drop it.
                 foreach (var r in _rows.Values.SelectMany(l => l).ToArray())
                 {
