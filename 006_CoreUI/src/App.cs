@@ -25,11 +25,15 @@ namespace Core.UI
             MainPage = ServiceLocator.GetService<INavigationService>().SetRootPage("Splash");
         }
 
+        static bool _backgroundServicesStarted;
+
         /// <summary>
-        /// Starts the services that run in the background while the app is up.
+        /// Starts the services that run in the background while the app is up, once per run (each splash calls it).
         /// </summary>
         public static void InitBackgroundServices()
         {
+            if (_backgroundServicesStarted) return;
+            _backgroundServicesStarted = true;
             HeartBeat.Instance().Start();
             AzureImageUpladingTaskManager.StartTimerForUploadAllImages();
             AzureFileUpladingTaskManager.UploadBackupRealmFile();

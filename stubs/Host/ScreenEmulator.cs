@@ -7,7 +7,9 @@ namespace StandIns.Host
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
+    using System.Reflection;
     using Xamarin.Forms;
+    using Xamarin.Forms.Internals;
 
     class ScreenEmulator
     {
@@ -104,6 +106,9 @@ namespace StandIns.Host
 
         void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // Android shows each new MainPage on a new navigation model: the modal pages shown over the old one are gone.
+            if (sender == app && e.PropertyName == "MainPage")
+                ((Lazy<List<Page>>)typeof(NavigationProxy).GetField("_modalStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app.NavigationProxy)).Value.Clear();
             if (watched.Contains(e.PropertyName))
                 Update();
         }

@@ -160,6 +160,13 @@ namespace LanviNo.Tests
             Head.Shown<ActiveProjectsPage>();
             Assert.Equal(2, SelectedProducerManager.SelectedPlantUUIDList.Count);
             Head.Settle();
+
+            // Each choice started at the splash again; the photo uploads' timer runs once: one pass (one reachability check) per 300 s.
+            int Checks() => StandIn.Records.Count(r => r.StartsWith("Connectivity.IsRemoteReachable:"));
+            var before = Checks();
+            HeadlessForms.AdvanceTime(TimeSpan.FromSeconds(300));
+            Until(() => Checks() > before, "the upload pass");
+            Assert.False(HeadlessForms.RunUntil(() => Checks() > before + 1, TimeSpan.FromSeconds(2)), "a second upload pass");
         }
 
         [Fact]
@@ -320,6 +327,24 @@ namespace LanviNo.Tests
             const string company = "5b0c3f3e-8d7a-4c8e-9a51-1f2d3c4b5a60";
             Until(() => ServerProjects().Any(p => (string)p["name"] == "Bridge" && (string)p["company_uuid"] == company), "the copy pushed into the company");
             Assert.DoesNotContain(ServerProjects(), p => (string)p["name"] == "Tunnel" && (string)p["company_uuid"] == company);
+            Head.Settle();
+        }
+
+        [Fact]
+        public void TransferFromAboutMovesTheTickedProjectIntoTheCompanyAndEndsOnMain()
+        {
+            StartPastWalkthrough(true);
+            DALServiceManager.UISingleton().Add(new Project { Name = "Depot" });
+            LoginToMain();
+            MenuItem("all_about");
+            ((AboutViewModel)Head.Shown<AboutPage>().BindingContext).TransferCommand.Execute(null);
+            Head.Shown<MigrationPage>();
+            var migration = Vm<MigrationViewModel>();
+            migration.SelectedItem = migration.AllItems.Single(c => c.DBEntity.Name == "Depot");
+            migration.BottomButtonCommand.Execute(null);
+
+            Head.Shown<ActiveProjectsPage>();
+            Until(() => Vm<ActiveProjectsViewModel>().AllItems.Any(c => c.DBEntity.Name == "Depot"), "the transferred project listed");
             Head.Settle();
         }
 
