@@ -51,7 +51,6 @@ namespace LanviNo.Tests
             foreach (var flag in typeof(Core.UI.SyncTasks.SyncCloudTaskManager).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)) flag.SetValue(null, Activator.CreateInstance(flag.FieldType));
             SetStatic(typeof(Core.UI.SyncTasks.SyncDeviceInfoTaskManager), "VersionChecked", false);
             SetStatic(typeof(Core.UI.App), "_backgroundServicesStarted", false);
-            SetStatic(typeof(Core.Utility.HeartBeat), "_instance", null);
             // The object database keeps open files in memory until every instance is closed.
             var realm = typeof(Realms.Realm);
             ((System.Collections.IDictionary)realm.Assembly.GetType("Realms.Store").GetField("Open", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
