@@ -33,20 +33,18 @@ namespace Realms
             lock (Store.Open)
             {
                 // An instance another thread cached before a restart (the head forgets the open stores) is not reused.
-                if (_cache.TryGetValue(path, out realm) && !realm.IsClosed && Store.Open.TryGetValue(path, out var current) && current == realm.Store)
+                if (!_cache.TryGetValue(path, out realm) || realm.IsClosed || !Store.Open.TryGetValue(path, out var current) || current != realm.Store)
                 {
-                    // The main thread is the one with a synchronization context: its loop gets the changes of the others.
-                    realm.Store.Loop ??= SynchronizationContext.Current;
-                    return realm;
+                    var opened = Store.Open.TryGetValue(path, out var store);
+                    realm = new Realm(config, store ?? new Store(path), null);
+                    if (!opened)
+                    {
+                        realm.Store.Load(realm, config);
+                        Store.Open[path] = realm.Store;
+                    }
+                    realm.Store.Instances++;
                 }
-                var opened = Store.Open.TryGetValue(path, out var store);
-                realm = new Realm(config, store ?? new Store(path), null);
-                if (!opened)
-                {
-                    realm.Store.Load(realm, config);
-                    Store.Open[path] = realm.Store;
-                }
-                realm.Store.Instances++;
+                // The main thread is the one with a synchronization context: its loop gets the changes of the others.
                 realm.Store.Loop ??= SynchronizationContext.Current;
             }
             _cache[path] = realm;
