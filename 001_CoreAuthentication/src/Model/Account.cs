@@ -226,6 +226,7 @@ namespace Core.Authentication.Model
 
 			AccountType = AccountType.Anonymous;
 			RemoveAnonymousToken();
+			SetAnonymousToken();
 			SetAnonymousPermissions();
         }
 
@@ -332,6 +333,7 @@ namespace Core.Authentication.Model
 			_instance.LastName = LastName;
 			_instance.Email = Email;
 			_instance.Avatar = Avatar;
+			_instance.Timezone = Timezone;
 			_instance.Role = Role;
 		}
 
