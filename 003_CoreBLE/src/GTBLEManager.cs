@@ -146,7 +146,10 @@ namespace Core.BLE
         /// </summary>
         public void ClearList()
         {
-            DevicesResult.Clear();
+            lock (_resultsLocker)
+            {
+                DevicesResult.Clear();
+            }
         }
 
         public override void UpdateBLEDeviceHashMap(DeviceDiscoveryInformation deviceDiscoveryInformation)
