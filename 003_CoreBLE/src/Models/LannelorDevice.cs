@@ -204,6 +204,8 @@ namespace Core.BLE.Models
                         if (rssi.HasValue)
                             signalLastUpdatedAt = DateTimeTool.GetLocalDateTimeStampInSecond();
                     }
+
+                    OnPropertyChanged();
                 }
             }
         }
@@ -283,7 +285,7 @@ namespace Core.BLE.Models
             }
         }
 
-        public long SignalLastUpdatedAt { get; }
+        public long SignalLastUpdatedAt { get { return signalLastUpdatedAt; } }
 
         public virtual DeviceType DeviceType { get { return DeviceType.Unknown; } }
         #endregion
