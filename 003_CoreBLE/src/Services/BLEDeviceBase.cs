@@ -300,7 +300,7 @@ namespace Core.BLE.Services
         }
 
         /// <summary>
-        /// The state event fires before services are cleared. After Disconnected, the next read or
+        /// The state event fires before services and subscriptions are cleared. After Disconnected, the next read or
         /// write reloads services through LoadServicesAsync.
         /// </summary>
         public void SetDeviceState(DeviceState state)
@@ -308,6 +308,7 @@ namespace Core.BLE.Services
             DeviceState = state;
             if (state == DeviceState.Disconnected)
             {
+                subscriptions?.Clear();
                 ClearServices();
             }
         }
