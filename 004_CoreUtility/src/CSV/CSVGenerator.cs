@@ -2,12 +2,14 @@
  * Writes a sensor report to a CSV file in the report folder and hands back the file's path.
  * GetCSVFileAsyncAndFilePath stores the created file in the static csvFile and then runs
  * WriteContentsToCSVFile through TaskManager, which reads that field. The field must therefore be
- * set before the write runs, and it is shared by every call. NewCSVModel supplies the lines in
- * order: title, description pairs, header, records and footers.
+ * set before the write runs; as it is shared by every call, csvFileLock lets one call at a time
+ * use it. A failed write gives null. NewCSVModel supplies the lines in order: title, description
+ * pairs, header, records and footers.
  */
 namespace Core.Utility.CSV
 {
     using System;
+    using System.Threading;
     using System.Threading.Tasks;
     using System.Text;
     using PCLStorage;
@@ -24,6 +26,8 @@ namespace Core.Utility.CSV
 
         private static IFile csvFile;
 
+        private static readonly SemaphoreSlim csvFileLock = new SemaphoreSlim(1, 1);
+
         public CSVGenerator()
         {
 
@@ -37,24 +41,38 @@ namespace Core.Utility.CSV
             {
                 return null;
             }
-            csvFile = await FileManager.RegenerateFileAsync(reportFolder, fileName.ReplaceSpecialCharacters() + ".csv");
-
-            await TaskManager.StartBackgroundTask(async token =>
+            await csvFileLock.WaitAsync();
+            try
             {
-                try
+                csvFile = await FileManager.RegenerateFileAsync(reportFolder, fileName.ReplaceSpecialCharacters() + ".csv");
+
+                var written = false;
+                await TaskManager.StartBackgroundTask(async token =>
                 {
-                    // Any exception while writing, such as one from a null Descriptions or
-                    // DataRecords, is only logged, so the path is still returned.
-                    await WriteContentsToCSVFile(csvModel);
-                }
-                catch (Exception ex)
+                    try
+                    {
+                        // Any exception while writing, such as one from a null Descriptions or
+                        // DataRecords, is logged and the caller gets null.
+                        await WriteContentsToCSVFile(csvModel);
+                        written = true;
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Debug(ex);
+                    }
+                    return true;
+                });
+                // This is reached only after the task from StartBackgroundTask has been awaited.
+                if (!written)
                 {
-                    Logger.Debug(ex);
+                    return null;
                 }
-                return true;
-            });
-            // This is reached only after the task from StartBackgroundTask has been awaited.
-            return csvFile.Path;
+                return csvFile.Path;
+            }
+            finally
+            {
+                csvFileLock.Release();
+            }
         }
 
 		private static async Task WriteContentsToCSVFile(NewCSVModel csvModel)
