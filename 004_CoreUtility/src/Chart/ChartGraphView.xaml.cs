@@ -25,8 +25,8 @@ namespace Core.Utility.Chart
 
         public ChartGraphView(ChartGraphViewModel viewModel)
         {
-            // If loading the XAML throws, the exception is only logged through Logger.Debug and
-            // construction continues.
+            // If loading the XAML throws, the exception is logged through Logger.Debug and
+            // rethrown, so construction stops.
             try
             {
                 InitializeComponent();
@@ -34,6 +34,7 @@ namespace Core.Utility.Chart
             catch (System.Exception ex)
             {
                 Logger.Debug(ex);
+                throw;
             }
 
             ViewModel = viewModel;
