@@ -102,7 +102,7 @@ namespace Core.Utility.Custom.ImagePicker
                     Action = async () =>
                     {
 
-                        await takePhoto();
+                        _instance.ImagePicked?.Invoke(_instance, new ImagePickedEventArgs() { ImageBytes = await takePhoto(), IsToDelete = false });
                     }
                 },
                 new ActionSheetItem{
@@ -111,7 +111,7 @@ namespace Core.Utility.Custom.ImagePicker
                     Action = async () =>
                      {
 
-                        await pickPhoto();
+                        _instance.ImagePicked?.Invoke(_instance, new ImagePickedEventArgs() { ImageBytes = await pickPhoto(), IsToDelete = false });
 
                      }
 
@@ -154,15 +154,18 @@ namespace Core.Utility.Custom.ImagePicker
 
            
             
-            var resizedImageStream = file.GetStream();
-            if (resizedImageStream == null)
+            using (file)
+            using (var resizedImageStream = file.GetStream())
             {
-                return null;
-            }
+                if (resizedImageStream == null)
+                {
+                    return null;
+                }
 
-            // Unlike pickPhoto, this passes the plain file stream rather than the stream rotated
-            // for external storage.
-            return await ImageManipulator.SquareImageAsync(resizedImageStream, 1024);
+                // Unlike pickPhoto, this passes the plain file stream rather than the stream rotated
+                // for external storage.
+                return await ImageManipulator.SquareImageAsync(resizedImageStream, 1024);
+            }
         }
 
         /// <summary>
@@ -220,14 +223,16 @@ namespace Core.Utility.Custom.ImagePicker
 
             // Reads the stream rotated for external storage, as GetImageBytesFromMediaFileAsync
             // does, rather than the plain stream that takePhoto uses.
-            var resizedImageStream = file.GetStreamWithImageRotatedForExternalStorage();
-
-           if (resizedImageStream == null)
+            using (file)
+            using (var resizedImageStream = file.GetStreamWithImageRotatedForExternalStorage())
             {
-                return default(byte[]);
-            }
+                if (resizedImageStream == null)
+                {
+                    return default(byte[]);
+                }
 
-            return await ImageManipulator.SquareImageAsync(resizedImageStream, 1024);
+                return await ImageManipulator.SquareImageAsync(resizedImageStream, 1024);
+            }
         }
 
 
