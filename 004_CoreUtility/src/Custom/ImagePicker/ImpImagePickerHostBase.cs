@@ -1,8 +1,8 @@
 /*
  * Base view model for screens that show one picked image. Its commands open the shared picker
  * menu, and a handler on the picker's ImagePicked event stores the returned bytes and copies them
- * to the parent host. PickedImageBytes sets the mode flags: null bytes mean adding mode and any
- * bytes mean editing mode. IsAddingImage always sets IsEditingImage to its opposite. PickedImage
+ * to the parent host. PickedImageBytes and PickedImage set the mode flags: with neither bytes nor
+ * an image the host is in adding mode, else in editing mode. IsAddingImage always sets IsEditingImage to its opposite. PickedImage
  * returns an explicitly set source when there is one and otherwise builds a source from the bytes.
  */
 using System.IO;
@@ -21,20 +21,21 @@ namespace Core.Utility.Custom.ImagePicker
         private bool _isEditingImage;
 
         private byte[] _pickedImageBytes;
+        private bool _isAwaitingPick;
         public ContentPage hostPage { get; private set; }
         public ICommand AddImageCommand { get; private set; }
         public ICommand EditImageCommand { get; private set; }
         public ICommand ViewImageCommand { get; private set; }
         /// <summary>
         /// The picker is a single shared instance, so every host that is created subscribes to the
-        /// same event, and each pick reaches all of them.
+        /// same event, and each pick reaches all of them; a host takes only a pick that it asked for.
         /// </summary>
         private ImagePicker imagePickerInstance = ImagePicker.Instance();
 
         public ImpImagePickerHostBase(ContentPage page)
         {
             this.hostPage = page;
-            IsEditingImage = true;
+            IsAddingImage = true;
             AddImageCommand = new Command(() =>
             {
                 UpdateImageAsync(false);
@@ -53,17 +54,22 @@ namespace Core.Utility.Custom.ImagePicker
 
             imagePickerInstance.ImagePicked += (imagePicker, pickerArgs) =>
             {
+                if (!_isAwaitingPick)
+                {
+                    return;
+                }
+                _isAwaitingPick = false;
                 byte[] imageBytes = pickerArgs.ImageBytes;
                 // Null bytes mean a cancelled or refused pick, or a confirmed delete. A cancel
                 // returns and leaves the stored image as it was; a delete falls through and stores
                 // null, which switches back to adding mode.
                 if (imageBytes == null)
                 {
-                    IsEditingImage = false;
                     if (!pickerArgs.IsToDelete)
                     {
                         return;
                     }
+                    IsEditingImage = false;
                 }
                 PickedImageBytes = imageBytes;
                 ParentImagePickerHostVM?.PickedImageBytes = PickedImageBytes;
@@ -140,6 +146,7 @@ namespace Core.Utility.Custom.ImagePicker
             set
             {
                 _pickedImage = value;
+                IsAddingImage = value == null && _pickedImageBytes == null;
                 OnPropertyChanged("PickedImage");
             }
         }
@@ -147,6 +154,7 @@ namespace Core.Utility.Custom.ImagePicker
         private void UpdateImageAsync(bool hasDelete)
         {
             // Returns at once. The picked bytes arrive later through the ImagePicked handler.
+            _isAwaitingPick = true;
             imagePickerInstance.showImagePickerDialogAsync(hostPage,hasDelete);
         }
     }
