@@ -15,8 +15,9 @@ namespace Core.Utility.Custom
             {
                 InitializeComponent();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Debug(ex);
             }
         }
 
