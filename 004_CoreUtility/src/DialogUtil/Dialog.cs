@@ -291,14 +291,14 @@ namespace Core.Utility.DialogUtil
             var dialogs = UserDialogs.Instance;
             // Linking the sources means cancelling the caller's token also cancels the delay and
             // the confirm prompt.
-            var cancelSrc = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken.Value);
+            var cancelSrc = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken.GetValueOrDefault());
             var progressConfig = new ProgressDialogConfig()
                 .SetTitle(title)
                 .SetIsDeterministic(false)
                 .SetMaskType(mask)
                 .SetCancel(null, new Action(cancelSrc.Cancel));
 
-            dialogs.Progress(progressConfig);
+            var progressDialog = dialogs.Progress(progressConfig);
 
             try
             {
@@ -314,7 +314,10 @@ namespace Core.Utility.DialogUtil
             {
 
             }
-            return !cancelSrc.IsCancellationRequested;
+            progressDialog.Dispose();
+            var keepWaiting = !cancelSrc.IsCancellationRequested;
+            cancelSrc.Dispose();
+            return keepWaiting;
         }
 
         /// <summary>
