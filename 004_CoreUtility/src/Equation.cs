@@ -199,7 +199,7 @@ namespace Core.Utility
         /// <param name="sv">16-Bit data value received from sensor.</param>
         public static float CalculateTemperature(int sv)
         {
-            double sensorValue = sv > 0 && sv < 2048 ? sv : 1;
+            double sensorValue = sv > 0 && sv < 2047 ? sv : 1;
 
             double r = System.Math.Log(sensorValue / (2048 - 1 - sensorValue));
             double a = 0.00335416;
@@ -561,7 +561,7 @@ namespace Core.Utility
                 else
                 {
                     var avg = (data[indexPourting] + data[indexPourting + 1]) / 2 + 273;
-                    var d = (float)(System.Math.Exp(-mixQ * ((1 / avg) - (1 / (mixTs + 273)))) * (float)(tResidu / 60) / 60.0 / 24.0);
+                    var d = (float)(System.Math.Exp(-mixQ * ((1 / avg) - (1 / (mixTs + 273)))) * (float)(tResidu / 60.0) / 60.0 / 24.0);
 
                     maturityData.Add(d);
                 }
