@@ -208,9 +208,10 @@ namespace Core.Utility.Extentions
             {
                 var base64string = Regex.Replace(text, "data:image/(.*);base64,", "");
 
-                // The decode runs inside the factory each time the stream is requested, which
-                // happens after this method has returned and outside its try block.
-                return ImageSource.FromStream(() => new MemoryStream(Convert.FromBase64String(base64string)));
+                // The decode runs here, inside the try block. The factory wraps the decoded bytes
+                // in a new stream each time the stream is requested.
+                var imageBytes = Convert.FromBase64String(base64string);
+                return ImageSource.FromStream(() => new MemoryStream(imageBytes));
             }
             catch (Exception ex)
             {
