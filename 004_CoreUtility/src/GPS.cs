@@ -15,7 +15,7 @@ namespace Core.Utility
                 var locator = CrossGeolocator.Current;
                 if (locator.IsGeolocationEnabled)
                 {
-                    return await locator.GetLastKnownLocationAsync();
+                    return await locator.GetPositionAsync(TimeSpan.FromSeconds(10));
                 }
             }
             return null;

@@ -1,4 +1,4 @@
-// Stands in for Xam.Plugin.Geolocator (CrossGeolocator): location is enabled and the last known position is (0, 0);
+// Stands in for Xam.Plugin.Geolocator (CrossGeolocator): location is enabled and the current position is (0, 0);
 // each position asked is recorded.
 namespace Plugin.Geolocator.Abstractions
 {
@@ -13,7 +13,7 @@ namespace Plugin.Geolocator.Abstractions
     public interface IGeolocator
     {
         bool IsGeolocationEnabled { get; }
-        Task<Position> GetLastKnownLocationAsync();
+        Task<Position> GetPositionAsync(System.TimeSpan? timeout = null);
     }
 }
 
@@ -32,9 +32,9 @@ namespace Plugin.Geolocator
     {
         public bool IsGeolocationEnabled => true;
 
-        public Task<Position> GetLastKnownLocationAsync()
+        public Task<Position> GetPositionAsync(System.TimeSpan? timeout = null)
         {
-            Say.Record("Geolocator.GetLastKnownLocation", "-> 0, 0");
+            Say.Record("Geolocator.GetPosition", "-> 0, 0");
             return Task.FromResult(new Position());
         }
     }
