@@ -26,14 +26,17 @@ namespace Core.Utility
 
 		const long SecondsToBeat = 60;
         private bool _repeat = false;
+        private int _generation = 0;
         public void Start()
         {
             if (_repeat == true) return;
             _repeat = true;
+            int generation = ++_generation;
             Device.StartTimer(TimeSpan.FromSeconds(SecondsToBeat), () =>
             {
+                if (!_repeat || generation != _generation) return false;
                 HeartBearted();
-                return _repeat;
+                return true;
             });
         }
 
