@@ -50,7 +50,7 @@ namespace Core.Utility
         {
             try
             {
-                if (EmailMessengingImplementation == null || attachmentFiles == null)
+                if (EmailMessengingImplementation == null)
                 {
                     #region Plugin Implement
                     EmailMessengingImplementation = DefaultEmailMessengingImplementation;
