@@ -20,6 +20,7 @@ namespace Core.Utility
                 cancelSrc = new CancellationTokenSource();
             }
             cancelSrc?.CancelAfter(TimeSpan.FromSeconds((double)autoCanTimeSpan));
+            using (cancelSrc)
             if (title != null && !GlobleValues.IsMockup)
             {
                 try
