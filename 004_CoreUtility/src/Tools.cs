@@ -183,10 +183,6 @@ namespace Core.Utility
 		/// </summary>
 		private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		private static TimeZoneInfo _localTimeZone;
-		/// <summary>
-		/// UTC minus local wall-clock seconds; for a device at UTC+2 this is -7200.
-		/// </summary>
-		private static long _secondsDifferenceToUTC;
         /// <summary>
         /// Static initialisers run in order, and RevertDateTimeFromSecond(0) takes its zero branch
         /// and returns this field while it still holds default(DateTime), so the value is
@@ -197,9 +193,14 @@ namespace Core.Utility
 		static void updateLocalTimeZone()
 		{
 			_localTimeZone = TimeZoneInfo.Local;
-			// The offset is recomputed on every conversion from two clock reads, and the offset
-			// now in effect is applied to whatever timestamp is converted.
-			_secondsDifferenceToUTC = DateTimeTool.GetUTCDateTimeStampInSecond() - DateTimeTool.GetLocalDateTimeStampInSecond();
+		}
+
+		/// <summary>
+		/// UTC minus local wall-clock seconds at the given instant; for a device at UTC+2 this is -7200.
+		/// </summary>
+		private static long secondsDifferenceToUTCAt(DateTime instant)
+		{
+			return -(long)_localTimeZone.GetUtcOffset(instant).TotalSeconds;
 		}
 
 		public static long GetUTCSecondsFromLocalSeconds(long localSeconds)
@@ -207,20 +208,20 @@ namespace Core.Utility
 			updateLocalTimeZone();
 
 			// At UTC+2, local seconds 36000 become 36000 + (-7200) = 28800.
-			return localSeconds + _secondsDifferenceToUTC;
+			return localSeconds + secondsDifferenceToUTCAt(DateTime.SpecifyKind(Epoch.AddSeconds(localSeconds), DateTimeKind.Unspecified));
 		}
 
 		public static long GetLocalSecondsFromUTCSeconds(long UTCSeconds)
 		{
 			updateLocalTimeZone();
 			// At UTC+2, UTC seconds 28800 become 28800 - (-7200) = 36000.
-			return UTCSeconds - _secondsDifferenceToUTC;
+			return UTCSeconds - secondsDifferenceToUTCAt(Epoch.AddSeconds(UTCSeconds));
 		}
 
 		public static long GetUTCSecondsFromLocalDatetime(DateTime localDatetime)
 		{
 			// The Kind of localDatetime is ignored: its clock reading is turned into epoch seconds
-			// and then shifted by the current offset.
+			// and then shifted by the offset valid at that instant.
 			long localTimestampInSecond = DateTimeTool.ConvertDateTimeToTimestampInSecond(localDatetime);
 			long UTCTimestampInSecond = DateTimeTool.GetUTCSecondsFromLocalSeconds(localTimestampInSecond);
 			return UTCTimestampInSecond;
@@ -310,7 +311,7 @@ namespace Core.Utility
 		public static long GetLocalDateTimeStampInSecond()
 		{
 			// DateTime.Now is measured as if it were UTC, so this differs from the UTC stamp by
-			// the local offset, which updateLocalTimeZone relies on.
+			// the local offset.
 			return DateTimeTool.ConvertDateTimeToTimestampInSecond(DateTime.Now);
 		}
 
@@ -481,12 +482,13 @@ namespace Core.Utility
 					throw new ArgumentException("The object cannot be registered as the class's singleton");
 				}
 
-				// The first registration wins; later ones are ignored, yet the object passed in,
-				// not the stored one, is returned.
+				// The first registration wins; later ones are ignored, and the stored object is
+				// returned.
 				if (!singletons.ContainsKey(singletonType))
 				{
 					singletons.Add(singletonType, singleton);
 				}
+				singleton = singletons[singletonType];
 			}
 			return singleton as T;
 		}
