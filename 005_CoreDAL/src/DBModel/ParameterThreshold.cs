@@ -442,6 +442,7 @@ namespace Core.DAL.DBModel
                    VersusTool<double?, double?>.Equals(this.TempLimitLower, other.TempLimitLower) &&
                    VersusTool<double?, double?>.Equals(this.TempLimitUpper, other.TempLimitUpper) &&
                    VersusTool<double?, double?>.Equals(this.StrengthLimit, other.StrengthLimit) &&
+                   VersusTool<double?, double?>.Equals(this.MaturityLimit, other.MaturityLimit) &&
                    VersusTool<double?, double?>.Equals(this.HumidityLimitLower, other.HumidityLimitLower);
         }
 
