@@ -174,7 +174,7 @@ namespace Core.DAL
                         {
                             if (CrossDeviceInfo.Current.Platform == Plugin.DeviceInfo.Abstractions.Platform.Android)
                             {                                
-                                string projectId = oSection.project.uuid;
+                                string projectId = oSection.project?.uuid;
                                 var project = realmProject.Where(p => p.UUID == projectId).FirstOrDefault();
                                 project?.Sections?.Add(nSection);
                             }
