@@ -94,6 +94,9 @@ namespace Core.DAL.DBServices
 				}
 				return true;
 			} catch {
+				if (commit) {
+					CancelTransaction ();
+				}
 			}
 			return false;
 		}
@@ -113,7 +116,11 @@ namespace Core.DAL.DBServices
 					return CommitTransaction ();
 				}
 				return true;
-			} catch  {
+			} catch (Exception e) {
+				Logger.Debug (e);
+				if (commit) {
+					CancelTransaction ();
+				}
 			}
 			return false;
 		}
@@ -140,6 +147,9 @@ namespace Core.DAL.DBServices
 				return true;
 			} catch (Exception e) {
 				Logger.Debug (e);
+				if (commit) {
+					CancelTransaction ();
+				}
 			}
 			return false;
 		}
@@ -159,6 +169,9 @@ namespace Core.DAL.DBServices
 				return true;
 			} catch (Exception e) {
 				Logger.Debug (e);
+				if (commit) {
+					CancelTransaction ();
+				}
 			}
 			return false;
 		}
@@ -189,7 +202,11 @@ namespace Core.DAL.DBServices
 					return CommitTransaction ();
 				}
 				return true;
-			} catch  {
+			} catch (Exception e) {
+				Logger.Debug (e);
+				if (commit) {
+					CancelTransaction ();
+				}
 			}
 			return false;
 		}
