@@ -108,9 +108,12 @@ namespace Core.DAL.DBServices.Mock
 
 		public bool Update(T entity,bool commit = true){
 			try{
-				var dbEntity = MockDb.Find (x => x.UUID == entity.UUID);
-				dbEntity = entity;
+				var index = MockDb.FindIndex (x => x.UUID == entity.UUID);
+				var dbEntity = entity;
 				dbEntity.EditedAt = DateTimeTool.GetUTCDateTimeStampInSecond ();
+				if (index >= 0) {
+					MockDb [index] = dbEntity;
+				}
 				return true;
 			} catch (Exception e) {
 				Logger.Debug (e);
