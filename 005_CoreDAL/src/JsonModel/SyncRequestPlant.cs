@@ -25,7 +25,7 @@ namespace Core.DAL.JsonModel
   
             
                 var md5String = new List<string>();
-                if (rm.Count() > 0)
+                if (rm != null && rm.Count() > 0)
                 {
                 
                     foreach (ConcreteMix c in rm)
