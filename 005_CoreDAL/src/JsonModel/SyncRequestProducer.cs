@@ -26,7 +26,7 @@ namespace Core.DAL.JsonModel
 
 
             var md5String = new List<string>();
-            if (rp.Count() > 0)
+            if (rp != null && rp.Count() > 0)
             {
 
                 foreach (Plant p in rp)
