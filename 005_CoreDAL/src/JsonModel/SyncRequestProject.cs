@@ -21,7 +21,7 @@ namespace Core.DAL.JsonModel
             var sections = entity.Sections?.OrderBy(section => section.UUID).ToList();
             var tempString = new List<string>();
             
-            if (sections.Count() > 0)
+            if (sections != null && sections.Count() > 0)
             {
                 foreach (var section in sections)
                 {
