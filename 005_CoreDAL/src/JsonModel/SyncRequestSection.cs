@@ -21,7 +21,7 @@ namespace Core.DAL.JsonModel
 			var sensors = entity.Sensors?.OrderBy(sensor => sensor.UUID).ToList();
             var tempString = new List<string>();
 
-            if (sensors.Count() > 0)
+            if (sensors != null && sensors.Count() > 0)
             {
                 foreach (var sensor in sensors)
                 {
