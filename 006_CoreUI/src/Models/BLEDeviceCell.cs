@@ -25,7 +25,7 @@ namespace Core.UI.Models
         }
         public string DeviceName
         {
-            get => Device?.DeviceName ?? null;
+            get => Device?.SensorName ?? null;
             set
             {
                 if (value == Device.SensorName)
