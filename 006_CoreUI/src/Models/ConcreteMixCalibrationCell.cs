@@ -31,9 +31,10 @@ namespace Core.UI.Models
             if (Field1 != null)
             {
                 double output;
-                if (!double.TryParse(Field1, out output))
+                bool parsed = double.TryParse(Field1, out output);
+                if (!parsed)
                 {
-                    double.TryParse(Field1, System.Globalization.NumberStyles.Any,
+                    parsed = double.TryParse(Field1, System.Globalization.NumberStyles.Any,
                                        CultureInfo.InvariantCulture, out output);
                 }
 
@@ -51,14 +52,18 @@ namespace Core.UI.Models
                     return;
                 }
 
-                DBEntity.Maturity = output;
+                if (parsed)
+                    DBEntity.Maturity = output;
+                else
+                    Field1 = DBEntity.MaturityString;
             }
             if (Field2 != null)
             {
                 double output;
-                if (!double.TryParse(Field2, out output))
+                bool parsed = double.TryParse(Field2, out output);
+                if (!parsed)
                 {
-                    double.TryParse(Field2, System.Globalization.NumberStyles.Any,
+                    parsed = double.TryParse(Field2, System.Globalization.NumberStyles.Any,
                                        CultureInfo.InvariantCulture, out output);
                 }
 
@@ -75,7 +80,10 @@ namespace Core.UI.Models
                     Field2 = null;
                     return;
                 }
-                DBEntity.Strength = output;
+                if (parsed)
+                    DBEntity.Strength = output;
+                else
+                    Field2 = DBEntity.StrengthString;
             }
 
 
