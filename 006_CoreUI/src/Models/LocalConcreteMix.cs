@@ -72,7 +72,7 @@ namespace Core.UI.Models
             if (obj == null || GetType() != obj.GetType())
                 return false;
             LocalConcreteMix equalObj = (LocalConcreteMix)obj;
-            return true;
+            return string.Equals(UUID, equalObj.UUID);
         }
 
 
