@@ -28,6 +28,10 @@ namespace Core.UI.SyncTasks
                 }
 
                 GlobleValues.LocationForbiddenInThisSession = !(await DevicePermissionManager.CheckLocationPermissions());
+                if (GlobleValues.LocationForbiddenInThisSession)
+                {
+                    return false;
+                }
 
                 var geolocator =  CrossGeolocator.Current;
                 if (!GlobleValues.LocationForbiddenInThisSession && !geolocator.IsGeolocationEnabled)
