@@ -49,6 +49,7 @@ namespace Core.UI.SyncTasks
                 catch (System.Exception e)
                 {
                     Logger.Debug(e, nameof(SendSensorReportAsync));
+                    return false;
                 }
 
                 return true;
