@@ -75,7 +75,13 @@ namespace Core.UI.SyncTasks
                 ((CloudAuthenticationServiceManager) cloudServiceManager).UpdateHttpClientServices();
             }
            
-                var result = (object)await TaskManager.StartNetworkBackgroundTask(async token => await cloudServiceManager.SyncProjectsAsync(null, cancellationToken),
+                var result = (object)await TaskManager.StartNetworkBackgroundTask(async token =>
+                    {
+                        using (var linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token.GetValueOrDefault(), cancellationToken))
+                        {
+                            return await cloudServiceManager.SyncProjectsAsync(null, linkedSource.Token);
+                        }
+                    },
                     null, byUser ? 15 : 30);
             if (result != null && result is IException)
             {
