@@ -268,7 +268,7 @@ namespace Core.UI.Utility
             description.Add(StringService.GetLocalizedString("pdf_comments"), selectSensor?.Comment == null ? "-" : selectSensor.Comment);
 
             var maximums = selectSensor.MaximumTemperature != null && !selectSensor.MaximumTemperature.Equals("-") ? selectSensor.LocalMaximumTemperatureString + tail_c : "-";
-            var minimums = selectSensor.MinimumTemperature != null && !selectSensor.MaximumTemperature.Equals("-") ? selectSensor.LocalMinimumTemperatureString + tail_c : "-";
+            var minimums = selectSensor.MinimumTemperature != null && !selectSensor.MinimumTemperature.Equals("-") ? selectSensor.LocalMinimumTemperatureString + tail_c : "-";
             var testResult = new Dictionary<string, string>
             {
                 {
@@ -296,7 +296,8 @@ namespace Core.UI.Utility
                 Description = description,
                 TestResult = testResult,
             };
-            model.ProfileImageStream = await selectSensor.GetImageStream() == null ? GenerateDefaultProfileImageStreamAsync() : await selectSensor.GetImageStream();
+            var profileImageStream = await selectSensor.GetImageStream();
+            model.ProfileImageStream = profileImageStream == null ? GenerateDefaultProfileImageStreamAsync() : profileImageStream;
             model.TemperatureImageStream = temperatureImageStream;
             model.MaturityImageStream = maturityImageStream;
             model.StrengthImageStream = strengthImageStream;
