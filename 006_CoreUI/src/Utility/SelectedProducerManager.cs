@@ -113,6 +113,11 @@ namespace Core.UI.Utility
                     return;
                 }
 
+                if (_selectedProducer != null)
+                {
+                    _selectedProducer.PropertyChanged -= OnProducerPropertyChanged;
+                }
+
                 _selectedProducer = value;
                 if (_selectedProducer != null)
                 {
