@@ -6,6 +6,7 @@ using Core.Utility;
 using Core.Utility.Custom;
 using Core.Utility.Services;
 using Syncfusion.SfChart.XForms;
+using System;
 using System.ComponentModel;
 using Xamarin.Forms;
 
@@ -22,7 +23,7 @@ namespace Core.UI.ViewModels
 			{
 				MessagingCenter.Send<object, object>(LoggedInAccount, "invalid_token", null);
 			}
-			LoggedInAccount.PropertyChanged += LoggedInAccount_PropertyChanged;
+			SubscribeWeakly(LoggedInAccount, this);
 			SetSubtitle();
 		}
 
@@ -58,6 +59,21 @@ namespace Core.UI.ViewModels
         {
             return IsAnonymousUser() || LoggedInAccount.ShareGranted;
         }
+
+		private static void SubscribeWeakly(Account account, AuthorizedViewModelBase target)
+		{
+			WeakReference<AuthorizedViewModelBase> weakTarget = new WeakReference<AuthorizedViewModelBase>(target);
+			PropertyChangedEventHandler handler = null;
+			handler = (sender, e) =>
+			{
+				AuthorizedViewModelBase vm;
+				if (weakTarget.TryGetTarget(out vm))
+					vm.LoggedInAccount_PropertyChanged(sender, e);
+				else
+					account.PropertyChanged -= handler;
+			};
+			account.PropertyChanged += handler;
+		}
 
 		private void SetSubtitle()
 		{
