@@ -111,6 +111,7 @@ namespace Core.UI.ViewModels
 		public void ReEvaluateExecutionOfCommands()
 		{
 			((Command)BottomButtonCommand).ChangeCanExecute ();
+			this.BackgroundColor = Executable () ? ThemeManager.Current.BackgroundColor : ThemeManager.Current.TextColorDisabled;
 		}
 		public void SetExecutableCommands ()
 		{
@@ -386,7 +387,7 @@ namespace Core.UI.ViewModels
                 {
                     return ImageSource.FromStream(() => new System.IO.MemoryStream(this.PickedImageBytes));
                 }
-                else if (Entity.ImageLink != null)
+                else if (!string.IsNullOrEmpty(Entity.ImageLink))
                 {
                   return new UriImageSource {
                         CachingEnabled = true,
