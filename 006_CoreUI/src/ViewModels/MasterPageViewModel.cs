@@ -401,6 +401,8 @@ namespace Core.UI.ViewModels
             string ProducerTitle = seletedProducer?.Name ??   StringService.GetLocalizedString("all_app_name_lanvino");
             SidebarTitle = ProducerTitle;
             SidebarSubTitle = ProducerTitle;
+            OnPropertyChanged("SidebarTitle");
+            OnPropertyChanged("SidebarSubTitle");
             if (seletedProducer != null)
             {
                 phonenumber = seletedProducer.PhoneNumber;
