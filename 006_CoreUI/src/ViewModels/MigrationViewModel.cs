@@ -173,7 +173,7 @@ namespace Core.UI.ViewModels
 				}
 				else
 				{
-					await NavigateToNextPage();
+					return;
 				}
 			}
 			catch (Exception ex)
