@@ -59,7 +59,7 @@ namespace Core.UI.ViewModels
             this._selectedProducer = producer;
             this.DataList = producer.Plants;
 
-            if (producer == SelectedProducerManager.SelectedProducer)
+            if (Equals(producer, SelectedProducerManager.SelectedProducer))
             {
                 this._selectedPlantUUIDList = SelectedProducerManager.SelectedPlantUUIDList;
             }
