@@ -7,6 +7,5 @@ namespace Core.UI.ViewModels
     {
         Selection,
         View,
-        Select = Selection,
     }
 }

@@ -111,9 +111,9 @@ namespace Core.UI.ViewModels
                     {
                         DBEntity = item
                     });
-
-                AllMixListItems = ItemsToShow;
             }
+
+            AllMixListItems = ItemsToShow;
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace Core.UI.ViewModels
                 if (!AboutToLeave)
                 {
                     // Case 1: LanviNo Mix即用于在Create SmartConcerte 选择Mix Design的，故为Selected Only
-                    if (OpenPageFor == SCMixesPageOpenType.Select)
+                    if (OpenPageFor == SCMixesPageOpenType.Selection)
                     {
                         AboutToLeave = true;
                         SelectedMix = _selectedItem.DBEntity;
