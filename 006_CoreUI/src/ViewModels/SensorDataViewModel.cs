@@ -156,6 +156,7 @@ namespace Core.UI.ViewModels
             ResumeSync();
             _imagePickerInstance.ImagePicked -= OnImagePicked;
             MessagingCenter.Unsubscribe<object, object>(this, "application_sleep");
+            MessagingCenter.Unsubscribe<object, object>(this, "BLEDisconnected");
             CancelConnectSensor();
             DataType = SensorDataType.OffLine;
             if (_device != null)
@@ -172,7 +173,7 @@ namespace Core.UI.ViewModels
             _device = device;
 
             AddImageCommand = new Command(() => AddImageAsync(), CanUpdate);
-            if (!_project.IsArchived && !_project.IsReadOnly)
+            if (_project != null && !_project.IsArchived && !_project.IsReadOnly)
             {
                 PickPouringTime = new Command(() => SetPouringTime(), CanUpdate);
                 if (sensor.GetDeviceType() != DeviceType.ConcreteMix)
@@ -900,7 +901,7 @@ namespace Core.UI.ViewModels
 
         public bool CanUpdate()
         {
-            return CanEdit() && !_project.IsDemo && !_project.IsArchived && !_project.IsReadOnly;
+            return CanEdit() && _project != null && !_project.IsDemo && !_project.IsArchived && !_project.IsReadOnly;
         }
 
         private ICommand _pickPouringTime;
