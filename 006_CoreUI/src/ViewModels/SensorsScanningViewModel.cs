@@ -264,7 +264,7 @@ namespace Core.UI.ViewModels
                 }
                 catch (Exception e)
                 {
-
+                    Logger.Debug(e);
                 }
                 AboutToLeave = false;
                 
@@ -423,7 +423,7 @@ namespace Core.UI.ViewModels
             catch (Exception e)
             {
                 AboutToLeave = false;
-
+                Logger.Debug(e);
             }
         }
         #endregion
