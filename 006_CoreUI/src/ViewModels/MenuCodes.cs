@@ -13,7 +13,7 @@ namespace Core.UI.ViewModels
 
     public enum MoreMenuCode
     {
-        ActivateSensor,
+        ActivateSensor = 1,
         ResetSensor,
         ShareProject
     }
@@ -21,7 +21,7 @@ namespace Core.UI.ViewModels
     public enum OpenSelectItemMessageCode
     {
         NoData,
-        ActivateSensor,
+        ActivateSensor = 1,
         ResetSensor
     }
 }

@@ -335,6 +335,8 @@ namespace Core.UI.ViewModels
                 }
             }
 			//Default is ACR device
+            if (activateSensorItem != null) MenuItems.Remove(activateSensorItem);
+            if (resetSensorItem != null) MenuItems.Remove(resetSensorItem);
             if (shareProjectItem == null && !_project.IsDemo && !_project.IsReadOnly)
             {
                 //Add Share projects
@@ -399,6 +401,17 @@ namespace Core.UI.ViewModels
                                         });
                                     }
                                 }
+                                else
+                                {
+                                    dialog.Hide();
+                                    MessagingCenter.Send<object, Message>(this, "message", new Message()
+                                    {
+                                        Title = StringService.GetLocalizedString("sensors_msg_title_activate"),
+                                        Text = StringService.GetLocalizedString("sensors_msg_activate_failed"),
+                                        Code = (int)OpenSelectItemMessageCode.ActivateSensor,
+                                        Type = MessageType.OkAlert,
+                                    });
+                                }
                             }catch(Exception e)
                             {
                                 Logger.Debug(e);
@@ -445,20 +458,20 @@ namespace Core.UI.ViewModels
 										Type = MessageType.OkAlert,
 									});
 								}
-								else
-								{
-                                    dialog.Hide();
-									MessagingCenter.Send<object, Message>(this, "message", new Message()
-									{
-										Title = StringService.GetLocalizedString("sensors_msg_title_reset"),
-										Text = StringService.GetLocalizedString("sensors_msg_reset_failed"),
-										Code = (int)OpenSelectItemMessageCode.ResetSensor,
-										Type = MessageType.OkAlert,
-									});
-								}
                             }
 
 
+                            else
+                            {
+                                dialog.Hide();
+                                MessagingCenter.Send<object, Message>(this, "message", new Message()
+                                {
+                                    Title = StringService.GetLocalizedString("sensors_msg_title_reset"),
+                                    Text = StringService.GetLocalizedString("sensors_msg_reset_failed"),
+                                    Code = (int)OpenSelectItemMessageCode.ResetSensor,
+                                    Type = MessageType.OkAlert,
+                                });
+                            }
                         }catch(Exception e)
                         {
                             Logger.Debug(e);
