@@ -59,7 +59,7 @@ namespace Core.UI.ViewModels
                         AboutToLeave = true;
                         if (OpenPageFor == ThresholdsPageOpenType.Edit)
                         {
-                            ServiceLocator.GetService<INavigationService>().NavigateModalAsync("NewThreshold", _selectedItem.DBEntity);
+                            ServiceLocator.GetService<INavigationService>().NavigateModalAsync("NewThreshold", this, _selectedItem.DBEntity);
                         }
                         else
                         {
