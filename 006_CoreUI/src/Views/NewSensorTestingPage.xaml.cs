@@ -23,6 +23,7 @@ namespace Core.UI.Views
             }
             catch (Exception)
             {
+                throw;
             }
 
             this.optionalSettingsSection = this.SensorTable.Root [2];
