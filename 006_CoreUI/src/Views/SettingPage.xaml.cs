@@ -46,7 +46,7 @@ namespace Core.UI.Views
 			if (e.SelectedItem is TextMenuItem)
 			{
 				(e.SelectedItem as TextMenuItem).Command.Execute(null);
-				(sender as ListView).SelectedItem = false;
+				(sender as ListView).SelectedItem = null;
 			}
 		}
 
