@@ -81,7 +81,7 @@ namespace Core.Utility.Services
 
             view.Layout(size);
 
-            nativeView.Layout(0, 0, (int)view.WidthRequest, (int)view.HeightRequest);
+            nativeView.Layout(0, 0, (int)(view.WidthRequest > 0 ? view.WidthRequest : size.Width), (int)(view.HeightRequest > 0 ? view.HeightRequest : size.Height));
 
             return nativeView;
         }
