@@ -8,12 +8,19 @@ namespace Core.Utility.Services
     {
         public static Stream ConvertPngToJpeg(Stream stream)
         {
-            byte[] imageBytes = new byte[stream.Length];
-            stream.Read(imageBytes, 0, imageBytes.Length);
+            MemoryStream inputStream = new MemoryStream();
+            if (stream.CanSeek)
+            {
+                stream.Position = 0;
+            }
+            stream.CopyTo(inputStream);
+            byte[] imageBytes = inputStream.ToArray();
             Bitmap bitmapImage = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
 
             MemoryStream memoryStream = new MemoryStream();
             bitmapImage.Compress(Bitmap.CompressFormat.Jpeg, 80, memoryStream);
+            bitmapImage.Recycle();
+            memoryStream.Position = 0;
 
             return memoryStream;
         }
@@ -28,6 +35,12 @@ namespace Core.Utility.Services
             {
                 squareBitmap.Compress(Bitmap.CompressFormat.Jpeg, 80, memoryStream);
 
+                if (squareBitmap != bitmap)
+                {
+                    squareBitmap.Recycle();
+                }
+                bitmap.Recycle();
+
                 return memoryStream.ToArray();
             }
         }
@@ -40,6 +53,12 @@ namespace Core.Utility.Services
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 resizedImage.Compress(Bitmap.CompressFormat.Jpeg, 80, memoryStream);
+
+                if (resizedImage != originalImage)
+                {
+                    resizedImage.Recycle();
+                }
+                originalImage.Recycle();
 
                 return memoryStream.ToArray();
             }
@@ -85,7 +104,7 @@ namespace Core.Utility.Services
                 topOffset = (squareSize - bmp.Height) / 2;
             }
 
-            Rect rect2 = new Rect(leftOffset, topOffset, result.Width, result.Height);
+            Rect rect2 = new Rect(leftOffset, topOffset, leftOffset + bmp.Width, topOffset + bmp.Height);
 
             RectF rectF = new RectF(rect);
 
@@ -95,7 +114,7 @@ namespace Core.Utility.Services
             canvas.DrawARGB(0, 0, 0, 0);
             canvas.DrawRoundRect(rectF, offset, offset, paint);
             paint.SetXfermode(new PorterDuffXfermode(PorterDuff.Mode.SrcIn));
-            canvas.DrawBitmap(bmp, rect, rect2, paint);
+            canvas.DrawBitmap(bmp, new Rect(0, 0, bmp.Width, bmp.Height), rect2, paint);
 
             if (squareSize > sideLength)
             {
