@@ -222,8 +222,7 @@ namespace Cloud
             });
         }
 
-        // GET backend/api/platform/users/me/ : RequestLoggedInfoResult. An anonymous token has no user: 403, not 401,
-        // as a 401 makes the app's handler fetch a token and resend without end.
+        // GET backend/api/platform/users/me/ : RequestLoggedInfoResult. An anonymous token has no user: 403.
         static IResult Me(Store store, Session session)
         {
             if (session.UserName == null)

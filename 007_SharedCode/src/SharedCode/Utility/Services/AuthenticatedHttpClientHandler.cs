@@ -1,9 +1,9 @@
 /*
  * Authenticated requests pass through this handler. If a request already has an Authorization
- * header, SetAuthorizationHeader fills it with a token from getToken and keeps it in _token.
+ * header, SetAuthorizationHeader fills it with a token from getToken.
  * SendAsync also adds a device Uid header and gzips the body once into a memory buffer. It then
- * sends in a loop: after a 401 while a token is held, it calls removeToken, fetches a token again
- * and resends the same compressed bytes.
+ * sends in a loop: after a 401 to a request that carries a token, it calls removeToken, fetches a
+ * token again and resends the same compressed bytes, once.
  */
 using Core.Authentication;
 using Core.Authentication.Model;
@@ -25,11 +25,6 @@ namespace SharedCode.Utility.Services
 
     public class AuthenticatedHttpClientHandler : HttpClientHandler
     {
-        /// <summary>
-        /// The last token SetAuthorizationHeader fetched, kept across calls; the retry loop in
-        /// SendAsync reads it to decide whether a 401 is retried.
-        /// </summary>
-        private Token _token;
         private readonly Func<Task<Token>> getToken;
         private readonly Func<Task> removeToken;
 
@@ -66,6 +61,7 @@ namespace SharedCode.Utility.Services
             }
 
             HttpResponseMessage response;
+            bool retried = false;
             while (true)
             {
                 if (request.Content != null)
@@ -87,8 +83,11 @@ namespace SharedCode.Utility.Services
                 response = await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
 
                 // success
-                if (response.StatusCode != HttpStatusCode.Unauthorized || _token?.AccessToken == null)
+                if (response.StatusCode != HttpStatusCode.Unauthorized || request.Headers.Authorization?.Parameter == null || retried)
                     break;
+
+                response.Dispose();
+                retried = true;
 
                 // Drops the stored token through the caller's delegate before
                 // SetAuthorizationHeader asks getToken again for the next attempt.
@@ -113,13 +112,13 @@ namespace SharedCode.Utility.Services
             // Populate it with the JwtToken when applicable
             if (auth != null)
             {
-                _token = await getToken().ConfigureAwait(false);
-                if (_token == null)
+                var token = await getToken().ConfigureAwait(false);
+                if (token == null)
                     throw new InvalidTokenException();
 
                 // Update the authorization header
                 request.Headers.Authorization =
-                    new AuthenticationHeaderValue(auth.Scheme, _token?.AccessToken);
+                    new AuthenticationHeaderValue(auth.Scheme, token.AccessToken);
             }
         }
     }
