@@ -849,7 +849,7 @@ namespace Core.UI.ViewModels
 
                 if (PickedImageBytes != null) return ImageSource.FromStream(() => new MemoryStream(PickedImageBytes));
 
-                if (_sensor.ImageLink != null)
+                if (_sensor.ImageLink != null && _sensor.ImageLink != Empty)
                 {
                     return new UriImageSource
                     {
