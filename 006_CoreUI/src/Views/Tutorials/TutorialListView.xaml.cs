@@ -25,7 +25,7 @@ namespace Core.UI.Views.Tutorials
             if (e.SelectedItem is TextMenuItem)
             {
                 (e.SelectedItem as TextMenuItem).Command.Execute(null);
-                (sender as ListView).SelectedItem = false;
+                (sender as ListView).SelectedItem = null;
             }
         }
     }
