@@ -53,6 +53,7 @@ namespace Core.Utility
             }
             cancelSrc?.CancelAfter(TimeSpan.FromSeconds((double)autoCanTimeSpan));
             object result = null;
+            using (cancelSrc)
             try
             {
                 if (title != null && !GlobleValues.IsMockup)
