@@ -15,6 +15,7 @@ namespace Core.UI.SyncTasks
     public static class SyncCloudTaskManager
     {
         private static bool _isInitialedPeriodicSync = false;
+        private static int _periodicSyncGeneration = 0;
         public static bool IsStartTimerForSyncExisting = false;
         private static int _countTryToStartedTimerForSync;
 
@@ -25,10 +26,12 @@ namespace Core.UI.SyncTasks
                 return;
             }
             _isInitialedPeriodicSync = true;
+            int generation = ++_periodicSyncGeneration;
             Device.StartTimer(System.TimeSpan.FromSeconds(60), () =>
             {
+                if (!_isInitialedPeriodicSync || generation != _periodicSyncGeneration) return false;
                 StartTimerForSync();
-                return _isInitialedPeriodicSync;
+                return true;
             });
         }
 
