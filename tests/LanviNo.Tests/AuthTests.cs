@@ -1,8 +1,12 @@
+using System;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Core.Authentication.CloudAuthenticationServices;
 using Core.Authentication.Model;
+using Core.Authentication.Services;
 using Core.Utility;
 using Core.Utility.Exceptions;
 using Core.Utility.Services;
@@ -78,6 +82,23 @@ namespace LanviNo.Tests
             Assert.False(Account.Current.LanviNoLoggedIn);
             Assert.Null(Account.Current.CompanyName);
             Assert.Equal(anonymous, HeadlessForms.Run(() => service.GetToken()).AccessToken);
+        }
+
+        [Fact]
+        public void ATokenTheServerRefusesIsFetchedAgainOnceAndTheRefusalReturned()
+        {
+            Start();
+            var asked = 0;
+            var handler = ServiceLocator.GetService<IHttpMessageHandlerFactory>().GetHttpMessageHandler(
+                () => { asked++; return Task.FromResult(new Token { AccessToken = "revoked" }); }, () => Task.CompletedTask);
+            var request = new HttpRequestMessage(HttpMethod.Get, "http://127.0.0.1:8000/backend/api/platform/users/me/");
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", "revoked");
+
+            var response = new HttpClient(handler).SendAsync(request);
+
+            Assert.True(response.Wait(TimeSpan.FromSeconds(10)), "the request ends");
+            Assert.Equal(HttpStatusCode.Unauthorized, response.Result.StatusCode);
+            Assert.Equal(2, asked);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Core.Authentication.Model;
 using Core.DAL.DBModel;
@@ -113,6 +114,17 @@ namespace LanviNo.Tests
         }
 
         [Fact]
+        public void AWriteThatFailsLeavesTheDatabaseOpenToTheNextOne()
+        {
+            var dal = Start();
+            var project = AddProject(dal, "Bridge");
+
+            Assert.False(dal.Add(new Project { UUID = project.UUID, Name = "Copy" }));
+            // Another manager on the same thread, as the sync opens one, shares the database.
+            Assert.True(new DALServiceManager().Add(new ParameterThreshold { Name = "Cold" }));
+        }
+
+        [Fact]
         public void ALiveQueryIsToldOfAnInsert()
         {
             var dal = Start();
@@ -150,6 +162,19 @@ namespace LanviNo.Tests
             Assert.Equal(new[] { 20f, 21f, 22f }, migrated.TemperaturesData);
             Assert.Null(migrated.Temperatures);
             Assert.Equal(0, dal.GetProjectByUUID(project.UUID).EditedAt);
+        }
+
+        [Fact]
+        public void AVersionOneSectionWithoutItsProjectLeavesTheOtherSectionsLinked()
+        {
+            var folder = Directory.CreateDirectory(Head.NewDataFolder()).FullName;
+            File.WriteAllText(Path.Combine(folder, "local.realm"), @"{""schemaVersion"":1,""classes"":{""Project"":[{""$id"":1,""uuid"":""b0000000-0000-4000-8000-000000000001"",""name"":""Bridge""}],"
+                + @"""Section"":[{""$id"":2,""uuid"":""b0000000-0000-4000-8000-000000000002"",""name"":""Loose"",""project"":null},"
+                + @"{""$id"":3,""uuid"":""b0000000-0000-4000-8000-000000000003"",""name"":""Deck"",""project"":{""$ref"":1}}]}}");
+
+            var dal = Start(folder);
+
+            Assert.Equal(new[] { "Deck" }, dal.GetProjectByUUID("b0000000-0000-4000-8000-000000000001").Sections.Select(s => s.Name));
         }
     }
 }

@@ -311,7 +311,8 @@ namespace LanviNo.Tests
         {
             StartPastWalkthrough(true);
             var dal = DALServiceManager.UISingleton();
-            dal.Add(new Project { Name = "Bridge" });
+            var bridge = new Project { Name = "Bridge" };
+            dal.Add(bridge);
             dal.Add(new Project { Name = "Tunnel" });
             Login(OpenLogin(), AuthTests.User, AuthTests.Password);
 
@@ -323,6 +324,8 @@ namespace LanviNo.Tests
             migration.BottomButtonCommand.Execute(null);
 
             Head.Shown<ActiveProjectsPage>();
+            migration.BottomButtonCommand.Execute(null);
+            Assert.Single(dal.GetActiveProjects(), p => p.Name == "Bridge" && p.CreatedAt == bridge.CreatedAt);
             Assert.True(AppProperties.Instance().IsLoginTransferred);
             const string company = "5b0c3f3e-8d7a-4c8e-9a51-1f2d3c4b5a60";
             Until(() => ServerProjects().Any(p => (string)p["name"] == "Bridge" && (string)p["company_uuid"] == company), "the copy pushed into the company");

@@ -32,6 +32,9 @@ namespace LanviNo.Tests
             // Arrhenius equivalent age (EA), Q 5000 K, reference 20 °C: days at 20 °C.
             Equation.CalculateMaturityDataEA(maturity, temperatures, 0, 3600, 60, 5000, 20);
             Assert.Equal(new[] { 0, 0.04167, 0.09715, 0.17032 }, maturity.Select(m => Math.Round(m, 5)));
+            // A residue of 90 s counts one and a half minutes.
+            Equation.CalculateMaturityDataEA(maturity, temperatures, 0, 90, 60, 5000, 20);
+            Assert.Equal(0.00104, Math.Round(maturity[1], 5));
 
             // Not poured: all zero.
             Equation.CalculateMaturityDataTTF(maturity, temperatures, int.MaxValue, 3600, 60, -10);
