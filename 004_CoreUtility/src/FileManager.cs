@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using PCLStorage;
 using Splat;
+using Core.Utility.Extentions;
 using Core.Utility.Properties;
 using Xamarin.Forms;
 using Core.Utility.Services;
@@ -271,9 +272,7 @@ namespace Core.Utility
                 var file = await folder.GetFileAsync(imageName);
                 using (Stream stream = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
                 {
-                    byte[] ImageData = new byte[stream.Length];
-                    stream.Read(ImageData, 0, (int)stream.Length);
-                    return ImageData;
+                    return stream.ToImageBytes();
                 }
             }
             catch (Exception e)
