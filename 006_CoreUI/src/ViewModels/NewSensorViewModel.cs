@@ -340,6 +340,7 @@ namespace Core.UI.ViewModels
 						dialog.Hide();
 						return res;
 					}
+					dialog.Hide();
 				} catch (Exception e) {
 					Logger.Debug(e);
 					dialog.Hide();
