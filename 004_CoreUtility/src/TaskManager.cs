@@ -110,7 +110,7 @@ namespace Core.Utility
                 MessagingCenter.Send<object, Message>("TaskManager", "message", new Message()
                 {
                     Text = StringService.GetLocalizedString("all_errortitle_internetconnection"),
-                    Code = 101,
+                    Code = MessageCode.NoInternet,
                     Type = MessageType.Warning,
                 });
                 return GTException.NetWorkError();

@@ -45,7 +45,7 @@ namespace Core.UI.SyncTasks
                     {
                         Title = Core.Utility.Services.StringService.GetLocalizedString("location_not_available_title"),
                         Text = Core.Utility.Services.StringService.GetLocalizedString("location_not_available"),
-                        Code = 34,
+                        Code = MessageCode.LocationNoAvailable,
                         Type = MessageType.CONFIRM_OPEN_SETTINGS,
                         OkText = Core.Utility.Services.StringService.GetLocalizedString("all_settings"),
                         ConfirmAction = () =>
@@ -92,7 +92,7 @@ namespace Core.UI.SyncTasks
                                     {
                                         Title = Core.Utility.Services.StringService.GetLocalizedString("ble_not_available_title"),
                                         Text = Core.Utility.Services.StringService.GetLocalizedString("ble_not_available"),
-                                        Code = 35,
+                                        Code = MessageCode.BLENoAvailable,
                                         Type = Device.RuntimePlatform == Device.Android ? MessageType.CONFIRM_OPEN_SETTINGS : MessageType.DEFAULT,
                                         OkText = Device.RuntimePlatform == Device.Android ? Core.Utility.Services.StringService.GetLocalizedString("all_enable") : Core.Utility.Services.StringService.GetLocalizedString("all_ok_uppercase"),
                                         ConfirmAction = () =>

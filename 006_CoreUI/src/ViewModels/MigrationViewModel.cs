@@ -217,7 +217,7 @@ namespace Core.UI.ViewModels
 				AppProperties.Instance().IsLoginTransferred = false;
 				MessagingCenter.Send<object, Message>(this, "message", new Message()
 				{
-					Code = 14,
+					Code = MessageCode.MigrationFailed,
 					Type = MessageType.IMPORTANT,
 				});
 			}

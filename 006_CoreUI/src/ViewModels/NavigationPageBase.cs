@@ -148,7 +148,7 @@ namespace Core.UI.ViewModels
 				MessagingCenter.Send<object, Message>(this, "message", new Message
                 {
 					Text = string.Format(StringService.GetLocalizedString("all_template_msg_only_for_view"), this.Project?.Name),
-					Code = 12,
+					Code = MessageCode.TempleteOnlyForView,
                     Type = MessageType.WARNING
                 });
 				return true;
@@ -159,7 +159,7 @@ namespace Core.UI.ViewModels
 				MessagingCenter.Send<object, Message>(this, "message", new Message
 				{
 					Text = string.Format(StringService.GetLocalizedString("all_template_msg_project_read_only"), this.Project?.Name),
-					Code = 13,
+					Code = MessageCode.TempleteOnlyForRead,
 					Type = MessageType.WARNING
 				});
 				return true;

@@ -221,7 +221,7 @@ namespace Core.UI.ViewModels
 				{
 					Text = string.Format(StringService.GetLocalizedString("all_template_warning_invalid_pouring_time"),
 																	OriginalEntity.LocalStartTimeString),
-					Code = 25,
+					Code = MessageCode.TempletePouringtimeInvalid,
 					Type = MessageType.OkCancelWarningOptions
 				});
 				return false;
@@ -290,7 +290,7 @@ namespace Core.UI.ViewModels
 
 		async void activateSensor() {
 			if (!await ActivateSensor()) {
-				MessagingCenter.Send<object, Message>(this, "message", new Message() { Title = StringService.GetLocalizedString("sensors_activate_sensor"), Text = StringService.GetLocalizedString("sensors_activate_failure"), Code = 26, Type = MessageType.OkCancelWarningOptions});
+				MessagingCenter.Send<object, Message>(this, "message", new Message() { Title = StringService.GetLocalizedString("sensors_activate_sensor"), Text = StringService.GetLocalizedString("sensors_activate_failure"), Code = MessageCode.NewSensorActivateFailed, Type = MessageType.OkCancelWarningOptions});
 				return;
 			}
 			await SaveSensor();

@@ -76,7 +76,7 @@ namespace Core.UI.ViewModels
                 MessagingCenter.Send<object, Message>(this, "message", new Message()
                 {
                     Text = string.Format(StringService.GetLocalizedString("all_template_msg_only_for_view"), Entity.Name),
-                    Code = 12,
+                    Code = MessageCode.TempleteOnlyForView,
                     Type = MessageType.Toast,
                 });
 
@@ -515,7 +515,7 @@ namespace Core.UI.ViewModels
                 MessagingCenter.Send<object, Message>(this, "message", new Message()
                 {
                     Text = StringService.GetLocalizedString("new_threshold_warn_set_limit"),
-                    Code = 15,
+                    Code = MessageCode.NewThresholdSetLimit,
                     Type = MessageType.Toast
                 });
                     return false;
@@ -532,7 +532,7 @@ namespace Core.UI.ViewModels
                     MessagingCenter.Send<object, Message>(this, "message", new Message()
                     {
                         Text = StringService.GetLocalizedString("new_threshold_warn_empty_minimumtemp"),
-                        Code = 16,
+                        Code = MessageCode.NewThresholdEmptyMininumTemperature,
                         Type = MessageType.Toast
                     });
 
@@ -544,7 +544,7 @@ namespace Core.UI.ViewModels
                     MessagingCenter.Send<object, Message>(this, "message", new Message()
                     {
                         Text = StringService.GetLocalizedString("new_threshold_warn_empty_maximumtemp"),
-                        Code = 17,
+                        Code = MessageCode.NewThresholdEmptyMaxmumTemperature,
                         Type = MessageType.Toast
                     });
 
@@ -559,7 +559,7 @@ namespace Core.UI.ViewModels
                     MessagingCenter.Send<object, Message>(this, "message", new Message()
                     {
                         Text = msg,
-                        Code = 18,
+                        Code = MessageCode.NewThresholdMininumTemperature,
                         Type = MessageType.Toast
                     });
 
@@ -575,7 +575,7 @@ namespace Core.UI.ViewModels
                     MessagingCenter.Send<object, Message>(this, "message", new Message()
                     {
                         Text = msg,
-                        Code = 19,
+                        Code = MessageCode.NewThresholdMaxmumTemperature,
                         Type = MessageType.Toast
                     });
                     return false;
@@ -584,7 +584,7 @@ namespace Core.UI.ViewModels
 
                 if (Entity.TempLimitLower >= Entity.TempLimitUpper)
                 {
-                    MessagingCenter.Send<object, Message>(this, "message", new Message() { Text = StringService.GetLocalizedString("new_threshold_warn_Maximum_lessOrequal_Minimum_temperature_c"), Code = 20, Type = MessageType.Toast });
+                    MessagingCenter.Send<object, Message>(this, "message", new Message() { Text = StringService.GetLocalizedString("new_threshold_warn_Maximum_lessOrequal_Minimum_temperature_c"), Code = MessageCode.NewThresholdTemperatureLimitInvalid, Type = MessageType.Toast });
                     return false;
 
                 }
@@ -599,7 +599,7 @@ namespace Core.UI.ViewModels
                     MessagingCenter.Send<object, Message>(this, "message", new Message()
                     {
                         Text = msg,
-                        Code = 21,
+                        Code = MessageCode.NewThresholdEmptyLimit,
                         Type = MessageType.Toast
                     });
                     return false;
@@ -616,7 +616,7 @@ namespace Core.UI.ViewModels
                              MessagingCenter.Send<object, Message>(this, "message", new Message()
                             {
                                 Text = msg,
-                                Code = 22,
+                                Code = MessageCode.NewThresholdStrengthInvalidMpa,
                                 Type = MessageType.Toast,
                             });
                             return false;
@@ -631,7 +631,7 @@ namespace Core.UI.ViewModels
                             MessagingCenter.Send<object, Message>(this, "message", new Message()
                             {
                                 Text = msg,
-                                Code = 23,
+                                Code = MessageCode.NewThresholdStrengthInvalidPsi,
                                 Type = MessageType.Toast,
                             });
                             return false;
@@ -647,7 +647,7 @@ namespace Core.UI.ViewModels
                         MessagingCenter.Send<object, Message>(this, "message", new Message()
                         {
                             Text = msg,
-                            Code = 24,
+                            Code = MessageCode.NewThresholdHumidityInvalid,
                             Type = MessageType.Toast
                         });
                         return false;

@@ -139,7 +139,7 @@ namespace Core.UI.ViewModels
                 MessagingCenter.Send<object, Message>(this, "message", new Message
                 {
                     Text = string.Format(GetLocalizedString("all_template_warning_invalid_pouring_time"), _sensor.LocalStartTimeString),
-                    Code = 41,
+                    Code = MessageCode.InvalidPouringTime,
                     Type = MessageType.DisplayAlert
                 });
 
@@ -335,7 +335,7 @@ namespace Core.UI.ViewModels
                 {
                     Title = GetLocalizedString("sensor_data_warning_title_logcount_is0"),
                     Text = GetLocalizedString("sensor_data_warning_message_logcount_is0"),
-                    Code = 33,
+                    Code = MessageCode.BLELogcountIs0,
                     Type = MessageType.DisplayAlert
                 });
             }
@@ -946,7 +946,7 @@ namespace Core.UI.ViewModels
                         MessagingCenter.Send<object, Message>(this, "message", new Message
                         {
                             Text = string.Format(GetLocalizedString("all_template_warning_invalid_pouring_time"), _sensor.LocalStartTimeString),
-                            Code = 25,
+                            Code = MessageCode.TempletePouringtimeInvalid,
                             Type = MessageType.DisplayAlert
                         });
           

@@ -242,7 +242,7 @@ namespace Core.UI.ViewModels
                                         {
                                             Title = StringService.GetLocalizedString("sensor_nodata_title"),
                                             Text = StringService.GetLocalizedString("sensor_nodata_message"),
-                                            Code = 29,
+                                            Code = MessageCode.SensorNoData,
                                             Type = MessageType.ConfirmMessage
                                         });
                                     }
@@ -255,7 +255,7 @@ namespace Core.UI.ViewModels
                                 {
                                     Title = StringService.GetLocalizedString("scan_warning_title_sensor_not_tag"),
                                     Text = StringService.GetLocalizedString("scan_warning_message_sensor_not_tag"),
-                                    Code = 30,
+                                    Code = MessageCode.SensorNoTag,
                                     Type = MessageType.ConfirmMessage
                                 });
                             }                                                        
@@ -376,7 +376,7 @@ namespace Core.UI.ViewModels
                                 MessagingCenter.Send<object, Message>(this, "message", new Message
                                 {
                                     Text = StringService.GetLocalizedString("scan_sensor_firmware_too_old"),
-                                    Code = 28,
+                                    Code = MessageCode.SensorScanningFirewareTooOld,
                                     Type = MessageType.ConfirmMessage
                                 });
                                 return;
@@ -384,7 +384,7 @@ namespace Core.UI.ViewModels
                                 MessagingCenter.Send<object, Message>(this, "message", new Message
                                 {
                                     Text = StringService.GetLocalizedString("scan_sensor_firmware_too_new"),
-                                    Code = 27,
+                                    Code = MessageCode.SensorScanningFirewareTooNew,
                                     Type = MessageType.ConfirmMessage
                                 });
                                 return;
@@ -400,7 +400,7 @@ namespace Core.UI.ViewModels
                                 MessagingCenter.Send<object, Message>(this, "message", new Message
                                 {
                                     Text = StringService.GetLocalizedString("scan_sensor_firmware_too_old_pro_app"),
-                                    Code = 28,
+                                    Code = MessageCode.SensorScanningFirewareTooOld,
                                     Type = MessageType.ConfirmMessage
                                 });
                                 return;
@@ -408,7 +408,7 @@ namespace Core.UI.ViewModels
                                 MessagingCenter.Send<object, Message>(this, "message", new Message
                                 {
                                     Text = StringService.GetLocalizedString("scan_sensor_firmware_too_new_pro_app"),
-                                    Code = 27,
+                                    Code = MessageCode.SensorScanningFirewareTooNew,
                                     Type = MessageType.ConfirmMessage
                                 });
                                 return;
