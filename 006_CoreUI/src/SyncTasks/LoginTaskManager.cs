@@ -11,7 +11,7 @@ namespace Core.UI.SyncTasks
     {
         public static async Task<object> Login(Account loginInput = default(Account), bool byUser = true)
         {
-            var loginResult = (object) await TaskManager.StartNetworkBackgroundTask(async token =>
+            var loginResult = await TaskManager.StartNetworkBackgroundTask(async token =>
             {
                 var service = ServiceLocator.GetService<ICloudAuthenticationServiceManager>();
                 var account = Account.Current;

@@ -78,7 +78,7 @@ namespace Core.UI.SyncTasks
                 ((CloudAuthenticationServiceManager) cloudServiceManager).UpdateHttpClientServices();
             }
            
-                var result = (object)await TaskManager.StartNetworkBackgroundTask(async token =>
+                var result = await TaskManager.StartNetworkBackgroundTask(async token =>
                     {
                         using (var linkedSource = CancellationTokenSource.CreateLinkedTokenSource(token.GetValueOrDefault(), cancellationToken))
                         {
@@ -106,12 +106,12 @@ namespace Core.UI.SyncTasks
 
             if (byUser)
             {
-                result = (object) await TaskManager.StartNetworkBackgroundTask(async token =>
+                result = await TaskManager.StartNetworkBackgroundTask(async token =>
                     await CloudServiceManager.Current.SyncProducerAsync(simpleProducer, isFor), null, 15);
                 }
             else
             {
-                result = (object) await TaskManager.StartNetworkBackgroundTask(async token =>
+                result = await TaskManager.StartNetworkBackgroundTask(async token =>
                 {
                   await CloudServiceManager.Current.SyncProducerAsync(simpleProducer, isFor);
                   return true;

@@ -11,7 +11,7 @@ namespace Core.UI.SyncTasks
         public static async Task<bool> ISProjectSynced(string projectUUID)
         {
             var url = PropertyGenerator.GetShareURL(projectUUID) + "&is_valid";
-            var response = (object) await TaskManager.StartNetworkBackgroundTask(
+            var response = await TaskManager.StartNetworkBackgroundTask(
                 async token => await HttpServiceManager.GetStringAsync(url, token.Value), 
                 StringService.GetLocalizedString("all_validation"), 15);
 
@@ -37,7 +37,7 @@ namespace Core.UI.SyncTasks
 
         public static async Task<bool> ISMixSynced(string mixUUID)
         {
-            var response = (object) await TaskManager.StartNetworkBackgroundTask(
+            var response = await TaskManager.StartNetworkBackgroundTask(
                 async token => await HttpServiceManager.GetStringAsync(PropertyGenerator.GetShareMixURL(mixUUID) + "&is_valid", token.Value), 
                 StringService.GetLocalizedString("all_validation"), 15);
 
