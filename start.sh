@@ -4,4 +4,4 @@ set -e
 cd "$(dirname "$0")"
 dotnet build LanviNo.sln -nologo -v q
 source services.sh
-dotnet 007_SharedCode/src/LanviNo/Headless/bin/Debug/net10.0/LanviNo.Headless.dll --env Local --server 127.0.0.1 "$@"
+dotnet SharedCode/src/LanviNo/Headless/bin/Debug/net10.0/LanviNo.Headless.dll --env Local --server 127.0.0.1 "$@"
