@@ -21,7 +21,7 @@ namespace Core.UI.ViewModels
     public enum OpenSelectItemMessageCode
     {
         NoData,
-        ActivateSensor = 1,
+        ActivateSensor,
         ResetSensor
     }
 }

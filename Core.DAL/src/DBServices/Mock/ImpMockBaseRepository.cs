@@ -109,10 +109,9 @@ namespace Core.DAL.DBServices.Mock
 		public bool Update(T entity,bool commit = true){
 			try{
 				var index = MockDb.FindIndex (x => x.UUID == entity.UUID);
-				var dbEntity = entity;
-				dbEntity.EditedAt = DateTimeTool.GetUTCDateTimeStampInSecond ();
+				entity.EditedAt = DateTimeTool.GetUTCDateTimeStampInSecond ();
 				if (index >= 0) {
-					MockDb [index] = dbEntity;
+					MockDb [index] = entity;
 				}
 				return true;
 			} catch (Exception e) {

@@ -2,8 +2,9 @@
  * Base view model for screens that show one picked image. Its commands open the shared picker
  * menu, and a handler on the picker's ImagePicked event stores the returned bytes and copies them
  * to the parent host. PickedImageBytes and PickedImage set the mode flags: with neither bytes nor
- * an image the host is in adding mode, else in editing mode. IsAddingImage always sets IsEditingImage to its opposite. PickedImage
- * returns an explicitly set source when there is one and otherwise builds a source from the bytes.
+ * an image the host is in adding mode, else in editing mode. IsAddingImage always sets
+ * IsEditingImage to its opposite. PickedImage returns an explicitly set source when there is one
+ * and otherwise builds a source from the bytes.
  */
 using System.IO;
 using System.Windows.Input;
