@@ -123,6 +123,7 @@ namespace Core.DAL.DBServices
                 catch (Exception e)
                 {
                     Logger.Debug(e);
+                    CancelTransaction();
                     return false;
                 }
             }
@@ -1128,7 +1129,7 @@ namespace Core.DAL.DBServices
                     else
                     {
                         if (activeProject.CompanyUUID.Equals(
-                                    "d06fd794-3cca-4385-947e-9dd30e3638b1",
+                                    user.CompanyUUID,
                                     StringComparison.OrdinalIgnoreCase
                             ))
                         {
@@ -1478,6 +1479,7 @@ namespace Core.DAL.DBServices
             {
                 Logger.Debug(e);
                 CancelTransaction();
+                return false;
             }
             return true;
         }
@@ -1749,6 +1751,7 @@ namespace Core.DAL.DBServices
             {
                 Logger.Debug(e);
                 CancelTransaction();
+                return false;
             }
             return true;
         }
