@@ -64,9 +64,10 @@ namespace Core.UI.SyncTasks
 
             await TaskManager.StartNetworkBackgroundTask(async token =>
             {
+                DALServiceManager db = null;
                 try
                 {
-                    var db = new DALServiceManager();
+                    db = new DALServiceManager();
 
                     var image = imageReference != null ? db.ResolveReference(imageReference) : imageSource;
                     if (image == null)
@@ -147,6 +148,7 @@ namespace Core.UI.SyncTasks
                 catch (Exception e)
                 {
                     Logger.Debug(e);
+                    db?.CancelTransaction();
 
                     return false;
                 }
