@@ -217,8 +217,8 @@ namespace LanviNo.Tests
                 dal.LinkThresholdToSensor(Threshold(dal, "Cold"), edited);
                 dal.LinkConcreteMixToSensor(Mix(dal, TtfMix), edited);
                 dal.AddSensorToSection(Tagged(away), s);
-                // Synced from the cloud with a device type this app does not know.
-                dal.AddSensorToSection(new Sensor { Name = "Old", MacAddress = "00:07:80:1A:00:09", DeviceType = (int)DeviceType.Unknown }, s);
+                // Synced from the cloud with a device type this app does not know and a log interval its form does not list.
+                dal.AddSensorToSection(new Sensor { Name = "Old", MacAddress = "00:07:80:1A:00:09", DeviceType = (int)DeviceType.Unknown, LogInterval = 7 }, s);
             });
             var sensors = OpenSensors(section);
 
@@ -247,6 +247,14 @@ namespace LanviNo.Tests
             Assert.True(RunUntil(() => !string.IsNullOrEmpty(dal.GetSensorByUUID(edited.UUID).ImageLink)));
             Assert.StartsWith(edited.UUID, stored.ImageLink);
             Assert.Null(stored.Image);
+
+            StandIn.Answer(StringService.GetLocalizedString("all_edit"));
+            sensors.OnRightImageTapped(Cell("00:07:80:1A:00:09"));
+            form = Head.Shown<NewSensorTestingPage>().ViewModel;
+            form.Name = "Old 2";
+            form.BottomButtonCommand.Execute(null);
+            Head.Shown<SensorsPage>();
+            Assert.Equal(("Old 2", 7), (Cell("00:07:80:1A:00:09").DBEntity.Name, Cell("00:07:80:1A:00:09").DBEntity.LogInterval));
             GTBLEManager.Instance().StopScanning();
         }
 

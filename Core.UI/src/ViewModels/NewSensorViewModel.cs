@@ -272,7 +272,7 @@ namespace Core.UI.ViewModels
 
 		public async override Task SaveAsync()
 		{
-			if ((_device as EvraVelDevice) != null && OpenPageFor == DetailPageOpenType.Edit)
+			if ((_device as EvraVelDevice) != null && OpenPageFor == DetailPageOpenType.Create)
 			{
 				if (!IsSensorActivated && (_device.SensorStatus == SensorStatus.NotActivated)) {
                     MessagingCenter.Send<object, Message>(this, "message", new Message
@@ -837,7 +837,7 @@ namespace Core.UI.ViewModels
 
 			set
 			{
-				Entity.LogInterval = value.Minutes;
+				Entity.LogInterval = value?.Minutes ?? Entity.LogInterval;
 				OnPropertyChanged("SelectedInterval");
 				OnPropertyChanged("ActivationStatusText");
             }
