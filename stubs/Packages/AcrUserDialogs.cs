@@ -307,7 +307,8 @@ namespace Acr.UserDialogs
         {
             var answer = StandIn.NextAnswer() as string;
             Say.Record("UserDialogs.Prompt", config.Message, "-> " + (answer ?? "(cancelled)"));
-            return Task.FromResult(new PromptResult(answer != null, answer));
+            // A cancel still hands back the text in the box, here the prefilled one.
+            return Task.FromResult(new PromptResult(answer != null, answer ?? config.Text));
         }
     }
 }

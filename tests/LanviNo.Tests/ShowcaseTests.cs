@@ -39,6 +39,9 @@ namespace LanviNo.Tests
 
             Assert.Equal("True", ((DialogPageViewModel)page.BindingContext).Result);
             Assert.Contains("UserDialogs.Confirm: Confirm | Are you sure? | -> OK", StandIn.Records);
+
+            Run(page, "Input prompt");
+            Assert.Null(((DialogPageViewModel)page.BindingContext).Result);
         }
 
         [Fact]

@@ -449,7 +449,7 @@ namespace Core.Utility.DialogUtil
         /// <summary>
         /// The title is shown as the prompt's message and the message argument becomes the
         /// prefilled text. Only the exact, case-sensitive string "number" switches the keyboard to
-        /// numeric input.
+        /// numeric input. A cancel returns null.
         /// </summary>
         public static async Task<string> InputPromptAsync(string title, string message = "", string inputType = "")
         {
@@ -459,7 +459,7 @@ namespace Core.Utility.DialogUtil
                 keyboardType = InputType.Number;
             }
             var promptResult = await UserDialogs.Instance.PromptAsync(new PromptConfig().SetMessage(title).SetInputMode(keyboardType).SetText(message).SetCancellable());
-            return promptResult.Text;
+            return promptResult.Ok ? promptResult.Text : null;
         }
 
     }
