@@ -165,6 +165,8 @@ namespace Core.UI.Utility
                         break;
                 }
 
+                secondaryVM = new SensorGraphViewModel(selectSensor, ChartType.Humidity);
+                secondaryVM.OnDataSet();
                 var strengthChartView = ChartGenerator.GenerateChart(paraWidthStrength, paraHeightStrength, secondaryVM);
                 if (strengthChartView != null)
                 {
@@ -172,7 +174,7 @@ namespace Core.UI.Utility
                     {
                         ServiceLocator.GetService<IChartService>().UpdateStripLines(strengthChartView);
                     }
-                    strengthChartView.GetStream();
+                    strengthImageStream = strengthChartView.GetStream();
                 }
             }
 
