@@ -28,10 +28,11 @@ namespace Core.Utility.Custom.ImagePicker
         public ICommand EditImageCommand { get; private set; }
         public ICommand ViewImageCommand { get; private set; }
         /// <summary>
-        /// The picker is a single shared instance, so every host that is created subscribes to the
-        /// same event, and each pick reaches all of them; a host takes only a pick that it asked for.
+        /// The picker is a single shared instance, so a host subscribes to its event only when it
+        /// opens the menu and unsubscribes when it takes the pick; the picker then no longer holds it.
         /// </summary>
         private ImagePicker imagePickerInstance = ImagePicker.Instance();
+        private System.EventHandler<EventArgs.ImagePickedEventArgs> _onImagePicked;
 
         public ImpImagePickerHostBase(ContentPage page)
         {
@@ -53,13 +54,14 @@ namespace Core.Utility.Custom.ImagePicker
                 ViewImage();
             });
 
-            imagePickerInstance.ImagePicked += (imagePicker, pickerArgs) =>
+            _onImagePicked = (imagePicker, pickerArgs) =>
             {
                 if (!_isAwaitingPick)
                 {
                     return;
                 }
                 _isAwaitingPick = false;
+                imagePickerInstance.ImagePicked -= _onImagePicked;
                 byte[] imageBytes = pickerArgs.ImageBytes;
                 // Null bytes mean a cancelled or refused pick, or a confirmed delete. A cancel
                 // returns and leaves the stored image as it was; a delete falls through and stores
@@ -155,6 +157,7 @@ namespace Core.Utility.Custom.ImagePicker
         private void UpdateImageAsync(bool hasDelete)
         {
             // Returns at once. The picked bytes arrive later through the ImagePicked handler.
+            if (!_isAwaitingPick) imagePickerInstance.ImagePicked += _onImagePicked;
             _isAwaitingPick = true;
             imagePickerInstance.showImagePickerDialogAsync(hostPage,hasDelete);
         }
